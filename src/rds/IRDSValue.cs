@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace rds
+{
+    public interface IRDSValue<T> : IRDSObject
+    {
+        T rdsValue {get; set;}
+    }
+}

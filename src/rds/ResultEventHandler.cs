@@ -1,0 +1,6 @@
+using System.Runtime.CompilerServices;
+
+namespace rds
+{
+    public delegate void ResultEventHandler(object sender,ResultEventArgs e);
+}
