@@ -40,7 +40,7 @@ public class EffectsManager : MonoBehaviour {
 
 
     public void PlayByEffectId(Effect effect, Vector3 pos, 
-        float destroyIn, Transform parent = null){
+        float destroyIn = 2f, Transform parent = null){
         switch (effect) { 
             case Effect.heal:
                 PlayHeal(pos, destroyIn, parent);

@@ -83,7 +83,7 @@ public class Enemy : Unit
 		state = UnityEngine.Random.value >= 0.2f ? UnitState.HUNT : UnitState.IDLE;
 	}
 	
-	public virtual string CName
+	public override string CName
 	{
 		get{
 			return Definitions.EnemyColor(name);

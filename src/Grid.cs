@@ -292,7 +292,7 @@ public class Grid : MonoBehaviour
 					cubeColor = n.doorway ? Color.yellow : cubeColor;
 					cubeColor = n.unitObject != null ? Color.blue : cubeColor;
 					cubeColor = n.tileObject != null && n.tileObject.GetComponent<Item>() != null ? Color.green : cubeColor;
-					cubeColor = (n.tileType == TileType.Path ? Color.yellow : cubeColor);
+					cubeColor = (n.tileType == TileType.Floor ? Color.yellow : cubeColor);
 					cubeColor = (n.tileType == TileType.Door ? Color.yellow : cubeColor);
 					cubeColor = (n.exit != null ? Color.black : cubeColor);
 					cubeColor = (n.trap != null ? Color.cyan : cubeColor);

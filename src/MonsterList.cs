@@ -2,6 +2,24 @@ using UnityEngine;
 
 public class MonsterList : MonoBehaviour {
 
+	public enum SpecialMove{
+		NONE,
+		CRIT,
+		HEAVY,
+		ROT,
+		RUST,
+		STEAL,
+		UNEQUIP,
+		CURSE,
+		SLOW,
+		BLIND,
+		BIND,
+		CONFUSE,
+		PUSH,
+		POISON,
+		ADVERT
+	}
+
 	[System.Serializable]
 	public class Monster{
 		public int id;

@@ -58,7 +58,7 @@ public class Npc : Unit {
 		talking = false;
 		this.npcActionPerformed = npcActionPerformed;
 		name = npcBase.name;
-		if (npcBase.giveItemCategory != ItemCategory.NONE) {
+		if (npcBase.giveItemCategory != ItemCategory.none) {
 			giveItem = new InventoryItem(InventoryItem.GetList (npcBase.giveItemCategory) [npcBase.giveItemId]);
 		} else {
 			giveItem = null;

@@ -175,7 +175,7 @@ public class Pet : Unit {
 		}
 		DoBeforeDestroy();
 		GameController.instance.turnController.RemoveEnemy(this);
-		GameController.instance.gridHelper.FreeNodeAtWorldSpace(actualPosition);
+		GameController.instance.gridHelper.FreeNodeAtWorldSpace(actualPosition, true);
 		GameController.instance.player.NoPet ();
 		FastPoolManager.GetPool(Definitions.kPetPoolId).FastDestroy(gameObject);
 	}

@@ -33,7 +33,7 @@ public class Tile : MonoBehaviour {
 			} else {
 				sprite.sprite = tiles [4];
 			}
-		} else if(tiletype == TileType.Shop) {
+		} else if(tiletype == TileType.ShopFloor) {
 			sprite.sprite = tiles [3];
 		} else {
 			sprite.sprite = tiles [Random.Range (0, tiles.Length - 1)];

@@ -1,0 +1,8 @@
+public enum UnitType {
+	NONE,
+	HUMAN,
+	UNDEAD,
+	PLANT,
+	BUG,
+	AIR
+}

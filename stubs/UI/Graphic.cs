@@ -1,0 +1,29 @@
+// Stand-in for Unity UI's Graphic, Image and Text and the EventSystems' UIBehaviour (not Unity's code):
+// plain holders of what the screen would show (sprite, colour, fill, text).
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.EventSystems
+{
+    public abstract class UIBehaviour : MonoBehaviour
+    {
+    }
+}
+
+namespace UnityEngine.UI
+{
+    public abstract class Graphic : UIBehaviour
+    {
+        public virtual Color color { get; set; } = Color.white;
+    }
+
+    public class Image : Graphic
+    {
+        public Sprite sprite { get; set; }
+        public float fillAmount { get; set; } = 1f;
+    }
+
+    public class Text : Graphic
+    {
+        public virtual string text { get; set; } = "";
+    }
+}

@@ -1,0 +1,68 @@
+// Stand-in for the Unity engine's Input, Touch, TouchPhase, KeyCode and DeviceOrientation (not Unity's code):
+// touches and keys come from the host (Host.Swipe, Host.PressKey, Host.SetOrientation), one state per frame.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+
+    public enum DeviceOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, FaceUp, FaceDown }
+
+    public enum KeyCode
+    {
+        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
+        UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276
+    }
+
+    public struct Touch
+    {
+        public int fingerId;
+        public Vector2 position;
+        public Vector2 deltaPosition;
+        public TouchPhase phase;
+    }
+
+    public static class Input
+    {
+        private static readonly Queue<Touch> queued = new Queue<Touch>();
+        private static List<KeyCode> pressed = new List<KeyCode>();
+        private static List<KeyCode> down = new List<KeyCode>();
+        private static Touch[] current = new Touch[0];
+
+        public static int touchCount => current.Length;
+        public static Touch[] touches => (Touch[])current.Clone();
+        public static Touch GetTouch(int index) => current[index];
+        public static bool GetKeyDown(KeyCode key) => down.Contains(key);
+        public static bool GetKey(KeyCode key) => down.Contains(key);
+        public static bool GetMouseButtonDown(int button) => false;
+        public static bool GetMouseButtonUp(int button) => false;
+        public static Vector3 mousePosition => Vector3.zero;
+        public static DeviceOrientation deviceOrientation { get; internal set; } = DeviceOrientation.Portrait;
+
+        // One touch per frame: began, moved by delta, ended.
+        internal static void QueueSwipe(Vector2 delta)
+        {
+            queued.Enqueue(new Touch { phase = TouchPhase.Began });
+            queued.Enqueue(new Touch { phase = TouchPhase.Moved, position = delta, deltaPosition = delta });
+            queued.Enqueue(new Touch { phase = TouchPhase.Ended, position = delta });
+        }
+
+        internal static void QueueKey(KeyCode key) => pressed.Add(key);
+
+        internal static void Advance()
+        {
+            current = queued.Count > 0 ? new[] { queued.Dequeue() } : new Touch[0];
+            down = pressed;
+            pressed = new List<KeyCode>();
+        }
+
+        internal static void Reset()
+        {
+            queued.Clear();
+            pressed.Clear();
+            down.Clear();
+            current = new Touch[0];
+            deviceOrientation = DeviceOrientation.Portrait;
+        }
+    }
+}

@@ -1,0 +1,137 @@
+// Stand-in for the Unity engine's rendering, animation and 2D collider types (not Unity's code):
+// Renderer, SpriteRenderer, Sprite, Texture, Texture2D, Animator, RuntimeAnimatorController,
+// AnimatorOverrideController, Collider2D, BoxCollider2D, TextMesh, Gizmos. Nothing is drawn; state is kept.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Renderer : Component
+    {
+        public bool enabled = true;
+        public int sortingOrder;
+        public string sortingLayerName = "Default";
+    }
+
+    public class SpriteRenderer : Renderer
+    {
+        public Sprite sprite;
+        public Color color = Color.white;
+        public bool flipX;
+        public bool flipY;
+    }
+
+    public class Texture : Object
+    {
+        public int width;
+        public int height;
+    }
+
+    public class Texture2D : Texture
+    {
+        public Texture2D(int width, int height) { this.width = width; this.height = height; }
+
+        // Takes the size from PNG or JPEG data, as the engine resizes the texture to the image; false if unreadable.
+        public bool LoadImage(byte[] data)
+        {
+            if (data == null) return false;
+            if (data.Length >= 24 && data[0] == 0x89 && data[1] == 'P' && data[2] == 'N' && data[3] == 'G')
+            {
+                width = BigEndian(data, 16, 4);
+                height = BigEndian(data, 20, 4);
+                return true;
+            }
+            if (data.Length >= 4 && data[0] == 0xFF && data[1] == 0xD8)
+            {
+                int i = 2;
+                while (i + 9 < data.Length && data[i] == 0xFF)
+                {
+                    byte marker = data[i + 1];
+                    bool sof = marker >= 0xC0 && marker <= 0xCF && marker != 0xC4 && marker != 0xC8 && marker != 0xCC;
+                    if (sof)
+                    {
+                        height = BigEndian(data, i + 5, 2);
+                        width = BigEndian(data, i + 7, 2);
+                        return true;
+                    }
+                    i += 2 + BigEndian(data, i + 2, 2);
+                }
+            }
+            return false;
+        }
+
+        private static int BigEndian(byte[] d, int at, int count)
+        {
+            int v = 0;
+            for (int k = 0; k < count; k++) v = (v << 8) | d[at + k];
+            return v;
+        }
+    }
+
+    public class Sprite : Object
+    {
+        public Texture2D texture { get; private set; }
+        public Rect rect { get; private set; }
+        public Vector2 pivot { get; private set; }
+        public float pixelsPerUnit { get; private set; }
+
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
+        {
+            return new Sprite { texture = texture, rect = rect, pivot = pivot, pixelsPerUnit = pixelsPerUnit };
+        }
+    }
+
+    public class RuntimeAnimatorController : Object
+    {
+    }
+
+    public class AnimatorOverrideController : RuntimeAnimatorController
+    {
+        public RuntimeAnimatorController runtimeAnimatorController;
+
+        public AnimatorOverrideController() { }
+        public AnimatorOverrideController(RuntimeAnimatorController controller) { runtimeAnimatorController = controller; }
+    }
+
+    // Records parameters, the last trigger and the last state played.
+    public class Animator : Behaviour
+    {
+        public RuntimeAnimatorController runtimeAnimatorController;
+        public string lastTrigger;
+        public string lastState;
+        private readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
+
+        public void SetTrigger(string name) { lastTrigger = name; }
+        public void SetBool(string name, bool value) { parameters[name] = value; }
+        public void SetFloat(string name, float value) { parameters[name] = value; }
+        public void SetInteger(string name, int value) { parameters[name] = value; }
+        public bool GetBool(string name) => parameters.TryGetValue(name, out object v) && v is bool b && b;
+        public float GetFloat(string name) => parameters.TryGetValue(name, out object v) && v is float f ? f : 0f;
+        public int GetInteger(string name) => parameters.TryGetValue(name, out object v) && v is int i ? i : 0;
+        public void Play(string stateName) { lastState = stateName; }
+    }
+
+    public class Collider2D : Behaviour
+    {
+        public Vector2 offset;
+        public bool isTrigger;
+    }
+
+    public class BoxCollider2D : Collider2D
+    {
+        public Vector2 size = Vector2.one;
+    }
+
+    public class TextMesh : Component
+    {
+        public string text = "";
+        public Color color = Color.white;
+    }
+
+    public static class Gizmos
+    {
+        public static Color color = Color.white;
+
+        public static void DrawCube(Vector3 center, Vector3 size) { }
+        public static void DrawWireCube(Vector3 center, Vector3 size) { }
+    }
+}
