@@ -15,7 +15,9 @@ public static class Program
     const string Help =
         "commands: n s e w ne nw se sw (or up down left right) swipe | tap NAME | tile X Y | slot N | store N\n" +
         "  type TEXT | back | hold | release | wait SECONDS | pause | resume | quit | rotate | look | buttons | help\n" +
-        "  a line starting with # is a comment; every command is followed by 1 s of simulated time";
+        "  a line starting with # is a comment; every command is followed by 1 s of simulated time\n" +
+        "map: @ hero, M monster, N townsfolk, p pet, ! item, ^ trap, > exit, E egg hatcher, # wall, + door, . floor,\n" +
+        "  : shop floor, , floor seen before (fog), blank never seen; north is up";
 
     static readonly Dictionary<string, Vector2> Swipes = new Dictionary<string, Vector2> {
         { "n", new Vector2(0, 100) }, { "s", new Vector2(0, -100) }, { "e", new Vector2(100, 0) }, { "w", new Vector2(-100, 0) },
@@ -39,7 +41,7 @@ public static class Program
         string save = "save";
         for (int i = 0; i < args.Length; i++)
         {
-            if (args[i] == "--seed" && i + 1 < args.Length) seed = int.Parse(args[++i]);
+            if (args[i] == "--seed" && i + 1 < args.Length && int.TryParse(args[i + 1], out seed)) i++;
             else if (args[i] == "--save" && i + 1 < args.Length) save = args[++i];
             else if (args[i] == "--debug") debugAll = true;
             else { Console.Error.WriteLine("usage: Example [--seed N] [--save DIR] [--debug] < commands"); return 2; }
@@ -53,8 +55,8 @@ public static class Program
         Guard(() => Host.LoadScene(SceneBuilder.Build));
         canvas = GameObject.FindGameObjectWithTag("Canvas");
         Frames(1f, null);
-        Changes();
         Guard(Look);
+        Changes(false);
 
         string line;
         while ((line = Console.ReadLine()) != null)
@@ -97,12 +99,15 @@ public static class Program
                 if (!Host.TapButton(arg)) Console.WriteLine("error: no button '" + arg + "' on screen (try: buttons)");
                 break;
             case "tile":
-                int[] xy = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToArray();
+                int[] xy = Ints(arg, 2);
+                if (xy == null) { Console.WriteLine("error: usage: tile X Y"); return false; }
                 if (!Host.TapTile(xy[0], xy[1])) Console.WriteLine("error: nothing to tap at " + xy[0] + "," + xy[1]);
                 break;
             case "slot":
             case "store":
-                TapSlot(cmd == "slot" ? "Inventory" : "Storage", int.Parse(arg));
+                int[] n = Ints(arg, 1);
+                if (n == null) { Console.WriteLine("error: usage: " + cmd + " N"); return false; }
+                TapSlot(cmd == "slot" ? "Inventory" : "Storage", n[0]);
                 break;
             case "type":
                 InputField field = Host.SceneObjects.Where(g => g.activeInHierarchy).Select(g => g.GetComponent<InputField>())
@@ -113,9 +118,12 @@ public static class Program
             case "back": Host.PressKey(KeyCode.Escape); break;
             case "hold": Tap("RestHold"); break;
             case "release": Tap("RestRelease"); break;
-            case "wait": settle = float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture); break;
-            case "pause": Host.Pause(); settle = 0f; break;
-            case "resume": Host.Resume(); break;
+            case "wait":
+                if (!float.TryParse(arg, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out settle) || settle < 0f)
+                { Console.WriteLine("error: usage: wait SECONDS"); return false; }
+                break;
+            case "pause": Host.Pause(); Console.WriteLine("host: app paused"); settle = 0f; break;
+            case "resume": Host.Resume(); Console.WriteLine("host: app resumed"); break;
             case "quit": Host.Quit(); Changes(); return true;
             case "rotate":
                 bool portrait = Input.deviceOrientation == DeviceOrientation.Portrait;
@@ -129,9 +137,25 @@ public static class Program
             case "help": Console.WriteLine(Help); return false;
             default: Console.WriteLine("error: unknown command '" + cmd + "' (try: help)"); return false;
         }
+        string before = heroState;
         Frames(settle, null);
+        if (settle > 0f) Settle();
         Changes();
+        if (delta != Vector2.zero && heroState == before) Console.WriteLine("hero: stays at " + heroState);
         return false;
+    }
+
+    // Typed texts (DOText) take a while: runs on (up to 5 s) until the open views' texts hold still for 1/3 s.
+    static void Settle()
+    {
+        string last = null;
+        int still = 0;
+        Frames(5f, () => {
+            string now = string.Join("\n", openViews.Select(v => Try(() => ViewTexts(Child(canvas, v)))));
+            still = now == last ? still + 1 : 0;
+            last = now;
+            return still >= 10;
+        });
     }
 
     static void Tap(string name)
@@ -197,27 +221,28 @@ public static class Program
     }
 
     // What changed at the end of a command: reports, view texts, HUD figures, the hero's spot.
-    static void Changes()
+    static void Changes(bool print = true)
     {
         Watch();
         foreach (string v in openViews)
         {
             string texts = Try(() => ViewTexts(Child(canvas, v)));
-            if (texts != null && (!viewTexts.TryGetValue(v, out string old) || old != texts))
+            if (print && texts != null && (!viewTexts.TryGetValue(v, out string old) || old != texts))
                 Console.WriteLine("view: " + v + ": " + texts);
             viewTexts[v] = texts;
         }
         string hud = Try(HudLine);
-        if (hud != null && hud != hudState) Console.WriteLine("hud: " + hud);
+        if (print && hud != null && hud != hudState) Console.WriteLine("hud: " + hud);
         hudState = hud;
         string hero = Try(HeroLine);
-        if (hero != null && hero != heroState) Console.WriteLine("hero: " + hero);
+        if (print && hero != null && hero != heroState) Console.WriteLine("hero: " + hero);
         heroState = hero;
     }
 
     static void Look()
     {
         Console.WriteLine("hud: " + Try(HudLine));
+        Console.WriteLine("game: " + Try(StateLine));
         foreach (string v in openViews)
         {
             GameObject view = Child(canvas, v);
@@ -233,20 +258,25 @@ public static class Program
 
     static string HudLine()
     {
-        string Bar(string tag)
-        {
-            GameObject go = GameObject.FindGameObjectWithTag(tag);
-            EnergyBarBase bar = go == null ? null : go.GetComponent<EnergyBarBase>();
-            return bar == null ? "?" : bar.valueCurrent + "/" + bar.valueMax;
-        }
+        HudController h = Game().hud;
+        string Bar(EnergyBarBase bar) => bar == null ? "?" : bar.valueCurrent + "/" + bar.valueMax;
         string Text(string name)
         {
             GameObject go = Find(canvas, name);
             TMP_Text t = go == null ? null : go.GetComponent<TMP_Text>();
             return t == null ? "?" : Plain(t.text);
         }
-        return "HP " + Bar("HPBar") + "  hunger " + Bar("HungerBar") + "  exp " + Bar("ExpBar") + "  level '" + Text("LevelText")
+        return "HP " + Bar(h.HpBar) + "  hunger " + Bar(h.HungerBar) + "  exp " + Bar(h.ExpBar) + "  level '" + Text("LevelText")
             + "'  coins " + Text("CoinText") + "  gems " + Text("GemText") + "  floor '" + Text("FloorText") + "'";
+    }
+
+    // The game's state (a private field), whether a turn is being processed, and what holds the input focus.
+    static string StateLine()
+    {
+        GameController gc = Game();
+        object state = typeof(GameController).GetField("currentState", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(gc);
+        GameObject focus = UnityEngine.EventSystems.EventSystem.current == null ? null : UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject;
+        return state + (gc.turnController.processing ? ", turn processing" : "") + (focus != null ? ", focus " + focus.name : "");
     }
 
     static string HeroLine()
@@ -357,6 +387,15 @@ public static class Program
 
     // --- small helpers ---
 
+    static int[] Ints(string arg, int count)
+    {
+        string[] parts = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        int[] values = new int[count];
+        if (parts.Length != count) return null;
+        for (int i = 0; i < count; i++) if (!int.TryParse(parts[i], out values[i])) return null;
+        return values;
+    }
+
     static GameController Game() => Try(() => GameController.instance);
 
     static GameObject Child(GameObject parent, string name)
@@ -377,7 +416,7 @@ public static class Program
         return null;
     }
 
-    static string Plain(string s) => s == null ? "" : Regex.Replace(Regex.Replace(s, "<[^>]*>", ""), @"\s*\n\s*", " / ").Trim();
+    static string Plain(string s) => s == null ? "" : Regex.Replace(Regex.Replace(s, "<[^>]*>", "").Trim(), @"\s*\n\s*", " / ");
 
     static T Try<T>(Func<T> f)
     {

@@ -13,6 +13,7 @@ public static class Content
 {
     public static void Build()
     {
+        townsfolkModel = null;
         List("ItemList", Scrolls());
         List("WeaponList", Weapons());
         List("ArmorList", Armors());
@@ -212,7 +213,7 @@ public static class Content
         m.defenseSkill = defense;
         m.sightRange = sight;
         m.specialMove = move;
-        m.prefab = Prefabs.Model("Model " + name, false);
+        m.prefab = Prefabs.Model("Model " + name);
         m.rangeEffectType = Fx.blueArrow;
         m.canFly = type == UnitType.AIR;
         return m;
@@ -267,12 +268,20 @@ public static class Content
         };
     }
 
+    static GameObject townsfolkModel;
+
     static NpcList.TheNpc Npc(string name, NpcType type, params string[] speech)
     {
         NpcList.TheNpc n = new NpcList.TheNpc();
         n.name = name;
         n.type = type;
-        n.prefab = Prefabs.Model("Model " + name, false);
+        // One model for all townsfolk: a pooled NPC can still hold the model of the NPC it was
+        // before (see Npc.Init), and releasing it needs a pool that exists.
+        if (townsfolkModel == null)
+        {
+            townsfolkModel = Prefabs.Model("Model Townsfolk");
+        }
+        n.prefab = townsfolkModel;
         n.hp = 60;
         n.damage = 4;
         n.exp = 5;

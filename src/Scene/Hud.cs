@@ -20,7 +20,8 @@ public static class Hud
 
         GameObject canvas = new GameObject("Canvas");
         canvas.tag = "Canvas";
-        canvas.AddComponent<CanvasScaler>();
+        // Laid out for a phone held upright (GameController switches it when the phone turns).
+        canvas.AddComponent<CanvasScaler>().matchWidthOrHeight = 1;
 
         // ------------------------------------------------------------ HUD
         GameObject top = Child(canvas, "Hud");
@@ -38,7 +39,7 @@ public static class Hud
         MakeButton(top, "OptionsButton", "Options", () => hud.ShowOptions(true));
         MakeButton(top, "InventoryButton", "Bag", () => hud.ShowInventory(true));
         MakeButton(top, "RestHold", "Rest", m.turn.Skip);
-        MakeButton(top, "RestRelease", null, m.turn.StopSkip);
+        MakeButton(top, "RestRelease", "Stop", m.turn.StopSkip);
         MakeButton(top, "UseArrow", "Shoot", m.inventory.UseArrow);
         Set(hud, "levelUp", Child(top, "LevelUp", false));
 
@@ -168,16 +169,17 @@ public static class Hud
 
         GameObject gameover = Child(canvas, "GameOver");
         Label(gameover, "GameOverTitle", "You died");
-        Set(m.score, "enemies", Label(gameover, "StatKills", "0"));
-        Set(m.score, "items", Label(gameover, "StatLoot", "0"));
-        Set(m.score, "levels", Label(gameover, "StatFloors", "0"));
-        Set(m.score, "steps", Label(gameover, "StatSteps", "0"));
-        Set(m.score, "score", Label(gameover, "StatScore", "0"));
-        Set(m.score, "highscore", Label(gameover, "StatHighScore", "0"));
-        Set(m.score, "level", Label(gameover, "StatLevel", "1"));
-        Set(m.score, "weapon", Label(gameover, "StatWeapon", "None"));
-        Set(m.score, "armor", Label(gameover, "StatArmor", "None"));
-        Set(m.score, "accessory", Label(gameover, "StatAccessory", "None"));
+        string[,] stats = {
+            { "enemies", "Kills", "0" }, { "items", "Loot", "0" }, { "levels", "Floors", "0" }, { "steps", "Steps", "0" },
+            { "score", "Score", "0" }, { "highscore", "HighScore", "0" }, { "level", "Level", "1" },
+            { "weapon", "Weapon", "None" }, { "armor", "Armor", "None" }, { "accessory", "Accessory", "None" },
+        };
+        for (int i = 0; i < stats.GetLength(0); i++)
+        {
+            GameObject row = Child(gameover, "Stat" + stats[i, 1]);
+            Label(row, "Stat" + stats[i, 1] + "Caption", stats[i, 1] + ":");
+            Set(m.score, stats[i, 0], Label(row, "Stat" + stats[i, 1] + "Value", stats[i, 2]));
+        }
         MakeButton(gameover, "Restart", "Restart", () => { hud.ShowGameover(false); gc.Restart(); });
         MakeButton(gameover, "RescueRequest", "Ask for rescue", m.inventory.SubmitRescueRequest);
         Set(hud, "gameover", gameover);

@@ -34,6 +34,7 @@ public static class SceneBuilder
 
     public static void Build()
     {
+        NewScene();
         Main m = new Main();
         GameObject main = new GameObject("GameController");
         m.game = main.AddComponent<GameController>();
