@@ -34,7 +34,7 @@ public class ItemInfoBoxController : MonoBehaviour {
         ShowCallback(false);
 
         actions[5].GetComponent<Button>().onClick.AddListener(() => { BuyItem(item, invItem); });
-        actions[5].GetComponentInChildren<TextMeshProUGUI>().text = "Buy - " + invItem.Price;
+        actions[5].GetComponentInChildren<TextMeshProUGUI>(true).text = "Buy - " + invItem.Price;
 
         GameController.instance.hud.ShowItemInfoBox(true);
     }
@@ -139,7 +139,7 @@ public class ItemInfoBoxController : MonoBehaviour {
         if (shop) {
             btnText = "GET - " + Definitions.CoinText(item.ActualItem.Price.ToString());
         }
-        actions[8].GetComponentInChildren<TextMeshProUGUI>().text = btnText;
+        actions[8].GetComponentInChildren<TextMeshProUGUI>(true).text = btnText;
 
         GameController.instance.hud.ShowItemInfoBox(true);
     }
@@ -241,7 +241,7 @@ public class ItemInfoBoxController : MonoBehaviour {
     private void ShowCallback(bool show, string label = "") {
         actions[7].SetActive(show);
         if (label != string.Empty) {
-            actions[7].GetComponentInChildren<TextMeshProUGUI>().text = label;
+            actions[7].GetComponentInChildren<TextMeshProUGUI>(true).text = label;
         }
     }
 

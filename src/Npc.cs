@@ -42,6 +42,7 @@ public class Npc : Unit {
 	public bool Init(int id, int x, int y, bool npcActionPerformed = false){
 		if (model != null) {
 			FastPoolManager.GetPool (npcBase.prefab, false).FastDestroy (model);
+			model = null;
 		}
 		npcBase = GameController.instance.npcList.npcs[id];
 		if (npcBase.questId > 0) {

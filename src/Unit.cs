@@ -223,7 +223,7 @@ public class Unit : Savable
 
 	public void OnMouseUpAsButton()
 	{
-		if(GameController.instance.hud.HudDisplayed () == null){
+		if(GameController.instance.hud.HudDisplayed () == null || GameController.instance.IsItemInUse()){
 			UseItem ();
 		}
 
