@@ -267,7 +267,10 @@ public static class Program
             return t == null ? "?" : Plain(t.text);
         }
         return "HP " + Bar(h.HpBar) + "  hunger " + Bar(h.HungerBar) + "  exp " + Bar(h.ExpBar) + "  level '" + Text("LevelText")
-            + "'  coins " + Text("CoinText") + "  gems " + Text("GemText") + "  floor '" + Text("FloorText") + "'";
+            + "'  coins " + Text("CoinText") + "  gems " + Text("GemText") + "  floor '" + Text("FloorText") + "'"
+            // The status panel: each shown status with its turns left (children: icon, turns, name).
+            + string.Concat(Find(canvas, "StatusPanel").transform.Cast<Transform>().Where(s => s.gameObject.activeInHierarchy)
+                .Select(s => "  " + Plain(s.GetChild(2).GetComponent<TMP_Text>().text) + " " + Plain(s.GetChild(1).GetComponent<TMP_Text>().text)));
     }
 
     // The game's state (a private field), whether a turn is being processed, and what holds the input focus.
@@ -359,7 +362,7 @@ public static class Program
                 {
                     if (n.trap != null && n.trap.transform.GetChild(0).GetComponent<SpriteRenderer>().enabled) { c = '^'; seen.Add("^ " + n.trap.name + " " + x + "," + y); }
                     if (n.tileObject is Item item && item.gameObject.activeInHierarchy) { c = '!'; seen.Add("! " + Plain(Try(() => item.ItemName) ?? item.name) + " " + x + "," + y); }
-                    else if (n.tileObject is EggHatcher) { c = 'E'; seen.Add("E " + n.tileObject.name + " " + x + "," + y); }
+                    else if (n.tileObject is EggHatcher) { c = 'E'; TextMeshPro tm = n.tileObject.transform.GetChild(2).GetComponent<TextMeshPro>(); seen.Add("E " + n.tileObject.name + " " + x + "," + y + (tm.gameObject.activeInHierarchy ? " timer '" + Plain(tm.text) + "'" : "")); }
                     if (n.unitObject != null && n.unitObject != p && n.unitObject.gameObject.activeInHierarchy)
                     {
                         Unit u = n.unitObject;
@@ -367,6 +370,8 @@ public static class Program
                         seen.Add(c + " " + u.name + " " + x + "," + y + " HP " + Try(() => u.Stats.HP + "/" + u.Stats.MaxHP));
                     }
                 }
+                // Out of view, a trap shown on the minimap (revealed or sprung before) still shows.
+                else if (n.trap != null && n.trap.gameObject.activeInHierarchy && n.trap.transform.GetChild(1).GetComponent<SpriteRenderer>().enabled) c = '^';
                 if (x == p.currentX && y == p.currentY) c = '@';
                 row.Append(c);
             }

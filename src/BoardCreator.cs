@@ -343,7 +343,7 @@ public class BoardCreator : Savable {
 
     public void Respawner(int enemies) {
         int lvl = GameController.instance.scoreController.Levels;
-        if (lvl == 0 || lvl == 5) return;
+        if (lvl == 0 || lvl == 5 || lvl == 13) return;
 
         if (enemies < EnemyCount()) {
             Point p = RandomUnoccupiedPoint();

@@ -89,6 +89,7 @@ public class EggHatcher : TileObject {
     }
 
     void LoadEgg(Sprite icon = null){
+        timer.gameObject.SetActive(true);
         egg.gameObject.SetActive(true);
         if(icon == null){
             egg.sprite = GameController.instance.eggList.items[EggId].itemIcon;

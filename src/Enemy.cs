@@ -535,11 +535,11 @@ public class Enemy : Unit
 			int _x = currentX > attackTarget.currentX ? -1 : currentX < attackTarget.currentX ? 1 : 0;
 			int _y = currentY > attackTarget.currentY ? -1 : currentY < attackTarget.currentY ? 1 : 0;
 			
-			missile.GetComponent<Weapon>().EnemyAttack(currentX, currentY, _x, _y, statController.Damage(attackTarget), enemyBase.rangeEffectType, this);
+			missile.GetComponent<Weapon>().EnemyAttack(currentX, currentY, _x, _y, statController.Damage(attackTarget, crit), enemyBase.rangeEffectType, this);
 		}
 		else{
 			GameController.instance.effects.PlaySwordAttack(attackTarget.actualPosition);
-			attackTarget.TakeDamage(statController.Damage(attackTarget), this);
+			attackTarget.TakeDamage(statController.Damage(attackTarget, crit), this);
 		}
 	}
 	

@@ -59,7 +59,9 @@ public class Inventory : Savable {
 	}
 
 	void Start() {
-		GameController.instance.hud.SetCoinText (misc [0].ToString ());
+		// Storage runs this Start too; its misc is never loaded, so only the bag shows the purse.
+		if (type == InventoryType.INVENTORY)
+			GameController.instance.hud.SetCoinText (misc [0].ToString ());
 		loaded = true;
 	}
 

@@ -379,19 +379,23 @@ public class Unit : Savable
         {
             GameController.instance.effects.PlayDead(actualPosition, 2);
             Remove();
+            itemWasUsed = true;
 
         } else if (item.ContainsProperty(ItemProperty.antiAir) && statController.Air)
         {
             GameController.instance.effects.PlayDead(actualPosition, 2);
             Remove();
+            itemWasUsed = true;
         } else if (item.ContainsProperty(ItemProperty.bugKiller) && statController.Bug)
         {
             GameController.instance.effects.PlayDead(actualPosition, 2);
             Remove();
+            itemWasUsed = true;
         } else if (item.ContainsProperty(ItemProperty.plantKiller) && statController.Plant)
         {
             GameController.instance.effects.PlayDead(actualPosition, 2);
             Remove();
+            itemWasUsed = true;
         }
 
         if (isPlayer && item.IsFood())
@@ -432,7 +436,7 @@ public class Unit : Savable
 				}
 				else if (nextNode.unitObject != null)
 				{
-					foundPos = new  Vector3(nextX, nextY, 0);
+					foundPos = new  Vector3(checkX, checkY, 0);
 					break;
 				}
 				

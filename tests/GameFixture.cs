@@ -13,6 +13,9 @@ public static class Game
     public static string Load(int seed = 1, string save = null, bool play = true)
     {
         Host.Unload();
+        // The game's servers are reached only through a proxy on this machine; with none running, requests fail at once.
+        if (System.Environment.GetEnvironmentVariable("http_proxy") == null)
+            System.Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:9");
         save = save ?? Path.Combine(Path.GetTempPath(), "roguetest-" + Path.GetRandomFileName());
         Directory.CreateDirectory(save);
         Application.persistentDataPath = save;

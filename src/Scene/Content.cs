@@ -91,7 +91,7 @@ public static class Content
         ItemCategory c = ItemCategory.armor;
         return new List<InventoryItem> {
             Gear(c, 0, "Padded Vest", "Soft Armour", 1, 5, 1f, 10, 60, "Quilted cloth, better than nothing."),
-            Gear(c, 1, "Leather Jerkin", "Light Armour", 1, 5, 1f, 10, 90, "Light enough to dodge in.", ItemProperty.evasion),
+            Gear(c, 1, "Leather Jerkin", "Light Armour", 1, 5, 1f, 10, 90, "Stiff and heavy: hunger comes faster.", ItemProperty.doubleHungerSpeed),
             Gear(c, 2, "Ring Mail", "Chain Armour", 2, 6, 1f, 6, 260, "Rings of iron sewn on leather."),
             Gear(c, 3, "Wooden Buckler", "Small Shield", 1, 5, 1f, 10, 70, "A round board with a grip."),
             Gear(c, 4, "Traveller's Coat", "Long Coat", 2, 6, 1f, 6, 280, "Deep pockets keep food fresh.", ItemProperty.halveHungerSpeed),
@@ -111,8 +111,8 @@ public static class Content
             Gear(c, 1, "Lucky Charm", "", 0, 0, 1f, 3, 500, "Better things turn up.", ItemProperty.lucky),
             Gear(c, 2, "Prospector's Band", "", 0, 0, 1f, 3, 500, "More treasure on every floor.", ItemProperty.treasure),
             Gear(c, 3, "Band of Learning", "", 0, 0, 1f, 5, 300, "Every step teaches something.", ItemProperty.expPerTurn),
-            Gear(c, 4, "Belt of Plenty", "", 0, 0, 1f, 5, 300, "Hunger comes slower.", ItemProperty.halveHungerSpeed),
-            Gear(c, 5, "Glutton's Chain", "", 0, 0, 1f, 4, 100, "Hunger comes faster.", ItemProperty.doubleHungerSpeed),
+            Gear(c, 4, "Belt of Plenty", "", 0, 0, 1f, 5, 300, "More treasure on every floor.", ItemProperty.treasure),
+            Gear(c, 5, "Hunter's Chain", "", 0, 0, 1f, 4, 100, "Strikes land truer.", ItemProperty.accuracy),
             Gear(c, 6, "Feather Pendant", "", 0, 0, 1f, 3, 450, "Blows slip past.", ItemProperty.evasion),
             Gear(c, 7, "Hawk Ring", "", 0, 0, 1f, 3, 450, "Strikes land truer.", ItemProperty.accuracy),
             Gear(c, 8, "Locket of Guarding", "", 0, 0, 1f, 3, 400, "Thieves find nothing to take.", ItemProperty.thiefProtect),
