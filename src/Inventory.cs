@@ -935,3 +935,8 @@ public class Inventory : Savable {
 		}
 	}
 }
+
+public enum InventoryType {
+	INVENTORY,
+	STORAGE
+}

@@ -600,3 +600,52 @@ public class InventoryItem
         }
     }
 }
+
+/// <summary>
+/// none marks "no item" / "roll a random category"; Item draws 1..count-1 at random and the
+/// starting-bonus spin draws 1..5 (weapon to magicball).
+/// </summary>
+public enum ItemCategory {
+	none,
+	weapon,
+	armor,
+	accessory,
+	scroll,
+	magicball,
+	misc,
+	eggs
+}
+
+public enum ItemProperty {
+	normalAttack,
+	magic,
+	heal,
+	skipTurn,
+	stun,
+	sleep,
+	slow,
+	vanish,
+	cureBlind,
+	curePoison,
+	undead,
+	lifeleech,
+	halveHungerSpeed,
+	doubleHungerSpeed,
+	antiRust,
+	thiefProtect,
+	evasion,
+	accuracy,
+	antiAir,
+	plantKiller,
+	bugKiller,
+	mankiller,
+	mirror,
+	seeTrap,
+	lucky,
+	treasure,
+	expPerTurn,
+	miniFood,
+	normalFood,
+	fullFood,
+	rottenFood
+}

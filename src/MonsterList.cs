@@ -95,3 +95,8 @@ public class MonsterList : MonoBehaviour {
 		}
 	}
 }
+
+public enum UnitSkill {
+	NONE,
+	THIEF
+}

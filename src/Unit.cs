@@ -803,7 +803,9 @@ public class Unit : Savable
 
 		if (isPlayer) {
 			GameController.instance.gridHelper.NodeAtCoordinates ((int)myLastPosition.x, (int)myLastPosition.y).occupied = false;
+			GameController.instance.gridHelper.NodeAtCoordinates ((int)myLastPosition.x, (int)myLastPosition.y).player = false;
 			GameController.instance.gridHelper.NodeAtCoordinates (currentX, currentY).occupied = true;
+			GameController.instance.gridHelper.NodeAtCoordinates (currentX, currentY).player = true;
 		} else {
 			Discovered (false);
 			GameController.instance.gridHelper.OccupyNodeAtWorldSpace (actualPosition, null, this, true, statController.CanBeAttacked);
@@ -828,4 +830,17 @@ public class Unit : Savable
 	}
 	 
 
+}
+
+/// <summary>
+/// Saved as an int with an NPC (Node npcAdditionals), so the order must stay fixed.
+/// </summary>
+public enum UnitState {
+	NONE,
+	IDLE,
+	SLEEP,
+	WANDER,
+	HUNT,
+	FLEE,
+	FOLLOW
 }

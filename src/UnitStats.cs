@@ -999,3 +999,25 @@
             return Mathf.Clamp(dmg, 1, dmg);
           }
         }
+
+public enum UnitType {
+	NONE,
+	HUMAN,
+	UNDEAD,
+	PLANT,
+	BUG,
+	AIR
+}
+
+/// <summary>
+/// The six durations index UnitStats' six-slot array (0..5); MAX is their count.
+/// </summary>
+public enum UnitStatus {
+	BLIND,
+	HASTE,
+	SLOW,
+	BIND,
+	CONFUSE,
+	POISON,
+	MAX
+}

@@ -1,8 +1,0 @@
-public enum UnitType {
-	NONE,
-	HUMAN,
-	UNDEAD,
-	PLANT,
-	BUG,
-	AIR
-}
