@@ -6,11 +6,10 @@ using System;
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
-using UnityEngine.UI;
 
 namespace DG.Tweening
 {
-    public enum ScrambleMode { None, All, Uppercase, Lowercase, Numerals, Custom }
+    public enum ScrambleMode { None, Numerals = 4 }
 
     public abstract class Tween
     {
@@ -129,17 +128,6 @@ namespace DG.Tweening
         }
 
         public static Tweener DOFade(this SpriteRenderer target, float endValue, float duration)
-        {
-            float from = target.color.a;
-            return TweenManager.Start(new Tweener(), target, duration, t =>
-            {
-                Color c = target.color;
-                c.a = from + (endValue - from) * t;
-                target.color = c;
-            });
-        }
-
-        public static Tweener DOFade(this Graphic target, float endValue, float duration)
         {
             float from = target.color.a;
             return TweenManager.Start(new Tweener(), target, duration, t =>

@@ -1,6 +1,5 @@
 // Stand-in for TextMesh Pro's TMP_Text, TextMeshProUGUI and TextMeshPro (not its code): plain holders of
-// the text, colour and size a label would show.
-using UnityEngine;
+// the text and colour a label would show.
 using UnityEngine.UI;
 
 namespace TMPro
@@ -8,13 +7,6 @@ namespace TMPro
     public abstract class TMP_Text : Graphic
     {
         public virtual string text { get; set; } = "";
-        public float fontSize { get; set; } = 36f;
-
-        public float alpha
-        {
-            get { return color.a; }
-            set { Color c = color; c.a = value; color = c; }
-        }
     }
 
     // A label on a UI canvas.

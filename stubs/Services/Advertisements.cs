@@ -6,9 +6,7 @@ namespace UnityEngine.Advertisements
 {
     public enum ShowResult
     {
-        Failed,
-        Skipped,
-        Finished
+        Finished = 2
     }
 
     public class ShowOptions

@@ -1,5 +1,5 @@
 // Stand-in for Unity UI's Graphic, Image and Text and the EventSystems' UIBehaviour (not Unity's code):
-// plain holders of what the screen would show (sprite, colour, fill, text).
+// plain holders of what the screen would show (sprite, colour, text).
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.EventSystems
@@ -19,7 +19,6 @@ namespace UnityEngine.UI
     public class Image : Graphic
     {
         public Sprite sprite { get; set; }
-        public float fillAmount { get; set; } = 1f;
     }
 
     public class Text : Graphic

@@ -21,11 +21,6 @@ namespace UnityEngine.Events
 
         internal List<PersistentCall> persistentCalls = new List<PersistentCall>();
 
-        public int GetPersistentEventCount()
-        {
-            return persistentCalls.Count;
-        }
-
         public abstract void RemoveAllListeners();
 
         // For Instantiate: a copy whose persistent targets are mapped to the clone's objects; runtime listeners are not copied.
@@ -64,11 +59,6 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction call)
         {
             listeners.Add(call);
-        }
-
-        public void RemoveListener(UnityAction call)
-        {
-            listeners.Remove(call);
         }
 
         public override void RemoveAllListeners()

@@ -6,8 +6,7 @@ namespace UnityEngine
 {
     public enum RuntimePlatform
     {
-        OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8,
-        Android = 11, LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17
+        OSXPlayer = 1, IPhonePlayer = 8, Android = 11
     }
 
     public static class Application
@@ -18,16 +17,11 @@ namespace UnityEngine
         public static bool quitRequested;
         public static int targetFrameRate = -1;
         public static string bundleIdentifier = "com.example.roguelike";
-        public static string version = "1.0";
 
         static Application()
         {
             Host.Unloading += () => { quitRequested = false; targetFrameRate = -1; };
         }
-
-        public static string identifier => bundleIdentifier;
-        public static bool isEditor => false;
-        public static bool isMobilePlatform => platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer;
 
         // Default: a folder under the temp dir; the folder is created when read.
         public static string persistentDataPath

@@ -1,13 +1,9 @@
 // Stand-in for the Unity engine's Camera (not Unity's code): Camera.main is the Camera on the active object
-// tagged "MainCamera"; there is no rendering, so screen and world points map one to one.
+// tagged "MainCamera"; there is no rendering.
 namespace UnityEngine
 {
     public class Camera : Behaviour
     {
-        public float orthographicSize = 5f;
-        public bool orthographic = true;
-        public Color backgroundColor = Color.black;
-
         public static Camera main
         {
             get
@@ -16,8 +12,5 @@ namespace UnityEngine
                 return go != null ? go.GetComponent<Camera>() : null;
             }
         }
-
-        public Vector3 ScreenToWorldPoint(Vector3 position) => position;
-        public Vector3 WorldToScreenPoint(Vector3 position) => position;
     }
 }

@@ -1,7 +1,5 @@
 // Stand-in for the Unity engine's Component and Behaviour (not Unity's code): a part of a GameObject;
 // a Behaviour can be enabled and disabled (OnEnable/OnDisable for MonoBehaviours).
-using System;
-
 namespace UnityEngine
 {
     public class Component : Object
@@ -11,11 +9,8 @@ namespace UnityEngine
         public GameObject gameObject => m_GameObject;
         public Transform transform => m_GameObject.transform;
         public override string name { get { return m_GameObject.name; } set { m_GameObject.name = value; } }
-        public string tag { get { return m_GameObject.tag; } set { m_GameObject.tag = value; } }
 
-        public bool CompareTag(string tag) => m_GameObject.tag == tag;
         public T GetComponent<T>() => m_GameObject.GetComponent<T>();
-        public Component GetComponent(Type type) => m_GameObject.GetComponent(type);
         public T GetComponentInChildren<T>(bool includeInactive = false) => m_GameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => m_GameObject.GetComponentsInChildren<T>(includeInactive);
     }
@@ -34,7 +29,5 @@ namespace UnityEngine
                 if (this is MonoBehaviour mb) Host.Refresh(mb);
             }
         }
-
-        public bool isActiveAndEnabled => m_Enabled && m_GameObject.activeInHierarchy;
     }
 }

@@ -22,9 +22,6 @@ namespace UnityEngine
         }
 
         public static void Log(object message) { Add(message == null ? "Null" : message.ToString()); }
-        public static void LogFormat(string format, params object[] args) { Add(string.Format(format, args)); }
-        public static void LogWarning(object message) { Add("Warning: " + message); }
         public static void LogError(object message) { Add("Error: " + message); }
-        public static void LogException(Exception exception) { Add("Exception: " + exception); }
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's GameObject (not Unity's code): components, active state with the
-// lifecycle messages it triggers, tags and the scene-wide Find functions (live, active scene objects only).
+// lifecycle messages it triggers, tags and the scene-wide FindGameObjectWithTag (live, active scene objects only).
 using System;
 using System.Collections.Generic;
 
@@ -15,19 +15,12 @@ namespace UnityEngine
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name)
         {
             this.name = name;
             m_Transform = new Transform { m_GameObject = this };
             components.Add(m_Transform);
             Host.objects.Add(this);
-        }
-
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (Type t in components) AddComponent(t);
         }
 
         public Transform transform => m_Transform;
@@ -44,8 +37,6 @@ namespace UnityEngine
             m_Active = value;
             Host.RefreshTree(this);
         }
-
-        public bool CompareTag(string tag) => this.tag == tag;
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 
@@ -93,13 +84,6 @@ namespace UnityEngine
             return default(T);
         }
 
-        public Component GetComponent(Type type)
-        {
-            foreach (Component c in components)
-                if (type.IsInstanceOfType(c)) return c;
-            return null;
-        }
-
         public T GetComponentInChildren<T>(bool includeInactive = false)
         {
             T[] all = GetComponentsInChildren<T>(includeInactive);
@@ -121,26 +105,11 @@ namespace UnityEngine
             foreach (Transform child in go.m_Transform.children) Collect(child.gameObject, includeInactive, found);
         }
 
-        public static GameObject Find(string name)
-        {
-            foreach (GameObject go in Host.LiveObjects())
-                if (go.activeInHierarchy && go.name == name) return go;
-            return null;
-        }
-
         public static GameObject FindGameObjectWithTag(string tag)
         {
             foreach (GameObject go in Host.LiveObjects())
                 if (go.activeInHierarchy && go.tag == tag) return go;
             return null;
-        }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            var found = new List<GameObject>();
-            foreach (GameObject go in Host.LiveObjects())
-                if (go.activeInHierarchy && go.tag == tag) found.Add(go);
-            return found.ToArray();
         }
     }
 }

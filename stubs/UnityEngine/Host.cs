@@ -252,7 +252,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
                 return null;
             }
-            var c = new Coroutine { owner = owner, methodName = methodName, routine = routine };
+            var c = new Coroutine { owner = owner, methodName = methodName };
             c.stack.Push(routine);
             coroutines.Add(c);
             Advance(c);
@@ -317,10 +317,7 @@ namespace UnityEngine
                 if (ReferenceEquals(inv.owner, owner) && (name == null || inv.name == name)) inv.cancelled = true;
         }
 
-        internal static bool IsInvoking(MonoBehaviour owner, string name) =>
-            invokes.Any(inv => !inv.cancelled && ReferenceEquals(inv.owner, owner) && (name == null || inv.name == name));
-
-        // Invokes keep running while the object is inactive; they end with CancelInvoke or Destroy.
+        // Invokes keep running while the object is inactive; they end with Destroy.
         private static void RunInvokes()
         {
             var ready = invokes.Where(inv => !inv.cancelled && inv.due <= Time.now + 1e-5).OrderBy(inv => inv.due).ToList();

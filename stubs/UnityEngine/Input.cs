@@ -6,17 +6,15 @@ namespace UnityEngine
 {
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
-    public enum DeviceOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, FaceUp, FaceDown }
+    public enum DeviceOrientation { Portrait = 1, LandscapeLeft = 3 }
 
     public enum KeyCode
     {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-        UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276
+        Escape = 27
     }
 
     public struct Touch
     {
-        public int fingerId;
         public Vector2 position;
         public Vector2 deltaPosition;
         public TouchPhase phase;
@@ -31,12 +29,7 @@ namespace UnityEngine
 
         public static int touchCount => current.Length;
         public static Touch[] touches => (Touch[])current.Clone();
-        public static Touch GetTouch(int index) => current[index];
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);
-        public static bool GetKey(KeyCode key) => down.Contains(key);
-        public static bool GetMouseButtonDown(int button) => false;
-        public static bool GetMouseButtonUp(int button) => false;
-        public static Vector3 mousePosition => Vector3.zero;
         public static DeviceOrientation deviceOrientation { get; internal set; } = DeviceOrientation.Portrait;
 
         // One touch per frame: began, moved by delta, ended.

@@ -1,11 +1,7 @@
-// Stand-in for the Unity engine's LayerMask (not Unity's code): a bit mask of layers.
+// Stand-in for the Unity engine's LayerMask (not Unity's code): a bit mask of layers (the scripts only declare one, so it holds nothing).
 namespace UnityEngine
 {
     public struct LayerMask
     {
-        public int value;
-
-        public static implicit operator int(LayerMask mask) => mask.value;
-        public static implicit operator LayerMask(int intVal) => new LayerMask { value = intVal };
     }
 }

@@ -31,10 +31,6 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null, false);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Clone(original, parent, false);
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object =>
-            (T)Clone(original, parent, worldPositionStays);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
-            (T)Clone(original, null, false, position, rotation);
 
         public static void Destroy(Object obj) => Destroy(obj, 0f);
         public static void Destroy(Object obj, float t)
@@ -49,8 +45,6 @@ namespace UnityEngine
             foreach (T found in Host.FindLive<T>()) return found;
             return null;
         }
-
-        public static T[] FindObjectsOfType<T>() where T : Object => new List<T>(Host.FindLive<T>()).ToArray();
 
         // --- cloning ---
 

@@ -75,18 +75,8 @@ namespace UnityEngine
         private static void Set(string key, object value) { Prefs[key] = value; Save(); }
 
         public static void SetInt(string key, int value) { Set(key, value); }
-        public static void SetFloat(string key, float value) { Set(key, value); }
-        public static void SetString(string key, string value) { Set(key, value ?? string.Empty); }
 
         public static int GetInt(string key, int defaultValue = 0) =>
             Prefs.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0f) =>
-            Prefs.TryGetValue(key, out object v) && v is float f ? f : defaultValue;
-        public static string GetString(string key, string defaultValue = "") =>
-            Prefs.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
-
-        public static bool HasKey(string key) => Prefs.ContainsKey(key);
-        public static void DeleteKey(string key) { if (Prefs.Remove(key)) Save(); }
-        public static void DeleteAll() { Prefs.Clear(); Save(); }
     }
 }

@@ -17,7 +17,6 @@ namespace UnityEngine
         }
 
         public static Quaternion Euler(Vector3 angles) => new Quaternion { eulerAngles = angles };
-        public static Quaternion Euler(float x, float y, float z) => Euler(new Vector3(x, y, z));
 
         private static float Wrap(float a)
         {

@@ -17,8 +17,5 @@ namespace UnityEngine
             if (min > max) return min - (int)(rng.NextInt64((long)min - max));
             return min;
         }
-
-        // Both ends included.
-        public static float Range(float min, float max) => min + (max - min) * value;
     }
 }

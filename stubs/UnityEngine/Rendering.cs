@@ -9,14 +9,12 @@ namespace UnityEngine
     {
         public bool enabled = true;
         public int sortingOrder;
-        public string sortingLayerName = "Default";
     }
 
     public class SpriteRenderer : Renderer
     {
         public Sprite sprite;
         public Color color = Color.white;
-        public bool flipX;
         public bool flipY;
     }
 
@@ -86,10 +84,6 @@ namespace UnityEngine
 
     public class AnimatorOverrideController : RuntimeAnimatorController
     {
-        public RuntimeAnimatorController runtimeAnimatorController;
-
-        public AnimatorOverrideController() { }
-        public AnimatorOverrideController(RuntimeAnimatorController controller) { runtimeAnimatorController = controller; }
     }
 
     // Records parameters, the last trigger and the last state played.
@@ -103,28 +97,20 @@ namespace UnityEngine
         public void SetTrigger(string name) { lastTrigger = name; }
         public void SetBool(string name, bool value) { parameters[name] = value; }
         public void SetFloat(string name, float value) { parameters[name] = value; }
-        public void SetInteger(string name, int value) { parameters[name] = value; }
-        public bool GetBool(string name) => parameters.TryGetValue(name, out object v) && v is bool b && b;
-        public float GetFloat(string name) => parameters.TryGetValue(name, out object v) && v is float f ? f : 0f;
-        public int GetInteger(string name) => parameters.TryGetValue(name, out object v) && v is int i ? i : 0;
         public void Play(string stateName) { lastState = stateName; }
     }
 
     public class Collider2D : Behaviour
     {
-        public Vector2 offset;
-        public bool isTrigger;
     }
 
     public class BoxCollider2D : Collider2D
     {
-        public Vector2 size = Vector2.one;
     }
 
     public class TextMesh : Component
     {
         public string text = "";
-        public Color color = Color.white;
     }
 
     public static class Gizmos

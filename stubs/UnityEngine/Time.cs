@@ -7,9 +7,6 @@ namespace UnityEngine
 
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
-        public static float time => (float)now;
-        public static float unscaledTime => (float)realNow;
-        public static float realtimeSinceStartup => (float)realNow;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
 

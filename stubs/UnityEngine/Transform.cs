@@ -15,7 +15,6 @@ namespace UnityEngine
 
         public Vector3 localPosition { get { return m_LocalPosition; } set { m_LocalPosition = value; } }
         public Quaternion localRotation { get { return m_LocalRotation; } set { m_LocalRotation = value; } }
-        public Vector3 localScale { get { return m_LocalScale; } set { m_LocalScale = value; } }
 
         public Vector3 position
         {
@@ -28,9 +27,6 @@ namespace UnityEngine
             get { return m_Parent is null ? m_LocalRotation : m_Parent.rotation * m_LocalRotation; }
             set { m_LocalRotation = m_Parent is null ? value : Quaternion.Euler(value.eulerAngles - m_Parent.rotation.eulerAngles); }
         }
-
-        public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-        public Vector3 localEulerAngles { get { return m_LocalRotation.eulerAngles; } set { m_LocalRotation = Quaternion.Euler(value); } }
 
         public Transform parent { get { return m_Parent; } set { SetParent(value); } }
 
@@ -90,23 +86,7 @@ namespace UnityEngine
         public void SetAsFirstSibling() => SetSiblingIndex(0);
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
 
-        // A direct child by name, or a path of names separated by '/'.
-        public Transform Find(string n)
-        {
-            Transform t = this;
-            foreach (string part in n.Split('/')) {
-                Transform next = null;
-                foreach (Transform c in t.children)
-                    if (c.name == part) { next = c; break; }
-                if (next is null) return null;
-                t = next;
-            }
-            return t;
-        }
-
         public void Rotate(Vector3 eulers) => m_LocalRotation = m_LocalRotation * Quaternion.Euler(eulers);
-        public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
-        public void Translate(Vector3 translation) => position = position + translation;
 
         public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
     }
@@ -117,12 +97,6 @@ namespace UnityEngine
 
         // The pivot is the centre.
         public Rect rect => new Rect(-sizeDelta.x / 2f, -sizeDelta.y / 2f, sizeDelta.x, sizeDelta.y);
-
-        public Vector2 anchoredPosition
-        {
-            get { return localPosition; }
-            set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
-        }
 
         internal override void CopyFrom(Transform other)
         {
