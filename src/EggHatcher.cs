@@ -208,9 +208,10 @@ public class EggHatcher : TileObject {
                     float minDiv = Mathf.Floor(r / 60);
                     int secDiv = r % 60;
                     if(secDiv > 59) secDiv = 59; 
-                    // Once hatch time has passed, r is negative. Slot 2 is then cleared and the pet
-                    // appears; the new state is written by the next Save.
-                    if(r < 0) {
+                    // Once hatch time has passed, r is negative and C# % keeps the sign: r = -5
+                    // gives -5. Slot 2 is then cleared and the pet appears; the new state is
+                    // written by the next Save.
+                    if(secDiv < 0) {
                         minDiv = 0; 
                         secDiv = 0;
                         hatchData[2] = -1;

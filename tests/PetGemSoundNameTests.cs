@@ -52,7 +52,7 @@ public class PetGemSoundNameTests
     [Fact]
     public void Job14_HatchedEggIsHandedOverThePetFollowsSwapsAndShowsItsInfo()
     {
-        Game.Load(save: SaveWith("10_22", new[] { 1, 4242, Now - 60, 2 }));
+        Game.Load(save: SaveWith("10_22", new[] { 1, 4242, Now - 61, 2 }));
         ToHatchery();
         Assert.Equal((11, 21), (Game.Hero.currentX, Game.Hero.currentY));
         Assert.IsType<Pet>(Game.NodeAt(10, 22).unitObject);                 // hatched: the pet waits in the hatcher

@@ -110,6 +110,20 @@ public class SaveTests
         Assert.EndsWith("min", Hatcher.transform.GetChild(2).GetComponent<TMPro.TextMeshPro>().text);
     }
 
+    // Quitting in town after a townsperson's quest is done: the town comes back whole, without him.
+    [Fact]
+    public void Job18_TownQuitAfterAQuestIsDoneResumesWithStairsAndHatchers()
+    {
+        string save = Game.Load(18);
+        Game.GC.quest.CompleteQuest(1);   // the Hungry Guard still stands at 11,20
+        Host.Quit();
+        Game.Load(18, save);
+        Assert.Null(Game.NodeAt(11, 20).unitObject);
+        Assert.IsType<EggHatcher>(Game.NodeAt(10, 22).tileObject);
+        Assert.IsType<EggHatcher>(Game.NodeAt(11, 22).tileObject);
+        Assert.NotNull(Game.NodeAt(19, 21).exit);
+    }
+
     // A floor written and read back: a picked-up item and a killed monster stay gone; an item keeps its
     // level, charges and curse; the exit, the NPCs (the shopkeeper with his door and spot) and the shop's unpaid wares stay put.
     [Fact]

@@ -64,6 +64,11 @@ namespace ES2Types {
             return node;
         }
 
+        static bool QuestDone(Npc npc) {
+            int questId = GameController.instance.npcList.npcs[npc.ID].questId;
+            return questId > 0 && GameController.instance.quest.IsQuestComplete(questId);
+        }
+
         // Only live (active, not destroyed) objects count; a unit must still stand on this tile.
         static void FillFromLiveObjects(Node node) {
             node.loadEnemyId = -1;
@@ -78,7 +83,8 @@ namespace ES2Types {
 
             Unit unit = node.unitObject;
             if (unit != null && unit.gameObject.activeSelf && !unit.Dead && unit.currentX == node.gridX && unit.currentY == node.gridY) {
-                if (unit is Npc) {
+                // Npc.Init refuses an npc whose quest is done, so it is not saved.
+                if (unit is Npc && !QuestDone((Npc)unit)) {
                     Npc npc = (Npc)unit;
                     node.loadNpcId = npc.ID;
                     node.npcAdditionals = new int[] { npc.ActionPerformed ? 1 : 0, (int)npc.State, npc.Free ? 1 : 0 };
