@@ -5,8 +5,8 @@ using UnityEngine;
 /// Builds a dungeon floor on the grid (sits on the object tagged PhyMapGen). Rooms are placed apart
 /// from each other, a spanning tree of corridors (Kruskal, union-find on Delaunay.Node) joins every
 /// room, a few extra corridors make loops. Sometimes one room becomes a shop with a single door in its
-/// north or south wall. The rooms go to BoardCreator.RoomsList and the centres of the non-shop rooms
-/// to BoardCreator.MapBuilt, which places the player, exit, monsters and items.
+/// north or south wall. The rooms go to BoardCreator.RoomsList and the centres of the non-shop rooms,
+/// in order round the map, to BoardCreator.MapBuilt, which places the player, exit, monsters and items.
 /// All randomness comes from UnityEngine.Random, so a seeded run builds the same floor.
 /// </summary>
 public class RandomPiece : MonoBehaviour {
@@ -75,6 +75,8 @@ public class RandomPiece : MonoBehaviour {
                 centres.Add(room.V2Center);
             }
         }
+        // In order round the map's middle, so that halfway round the list is the far side.
+        centres.Sort((a, b) => System.Math.Atan2(a.y - height / 2f, a.x - width / 2f).CompareTo(System.Math.Atan2(b.y - height / 2f, b.x - width / 2f)));
         board.MapBuilt(centres);
     }
 

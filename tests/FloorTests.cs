@@ -59,14 +59,14 @@ public class FloorTests
         Assert.NotEqual((19, 21), HeroAt);
     }
 
-    // Per floor: hero and exit in different rooms, monsters, loot, traps from floor 2, NPCs by floor;
-    // 5 and 13 are outposts with a shop; some dungeon floor gets a shop room with its keeper inside the door.
+    // Per floor: hero and exit in different rooms, on most floors the exit's farther than most rooms are;
+    // monsters, loot, traps from floor 2, NPCs by floor; 5 and 13 are outposts with a shop; some dungeon floor gets a shop room with its keeper inside the door.
     [Fact]
     public void Job5_EachFloorFollowsItsNumber()
     {
         Game.Load(3);
         FieldInfo roomsField = typeof(BoardCreator).GetField("rooms", BindingFlags.NonPublic | BindingFlags.Instance);
-        int shopRooms = 0;
+        int shopRooms = 0, farExits = 0;
         for (int f = 1; f <= 14; f++)
         {
             ToFloor(f);
@@ -87,8 +87,11 @@ public class FloorTests
             Assert.NotSame(heroRoom, exitRoom);
             Assert.Equal(RoomType.ENTRANCE, heroRoom.type);
             Assert.Equal(RoomType.EXIT, exitRoom.type);
+            var others = rooms.Where(r => r != heroRoom && r != exitRoom && r.type != RoomType.SHOP).ToList();
+            float far = (exitRoom.V2Center - heroRoom.V2Center).sqrMagnitude;
+            if (others.Count(r => (r.V2Center - heroRoom.V2Center).sqrMagnitude < far) * 2 > others.Count) farExits++;
             Assert.InRange(Nodes.Count(n => n.unitObject is Enemy), 4, 20);
-            Assert.True(items.Count(n => !((Item)n.tileObject).ActualItem.needPay) >= 5);
+            Assert.True(items.Count(n => !((Item)n.tileObject).ActualItem.needPay) >= 4);   // 5 or more drawn; two may fall on one tile
             Assert.Equal(f > 1, Nodes.Any(n => n.trap != null));
             Assert.Equal(f == 1, npcs.Contains(12));
             Assert.Equal(f == 6 || f == 12, npcs.Contains(4));
@@ -103,6 +106,7 @@ public class FloorTests
             }
         }
         Assert.True(shopRooms > 0);
+        Assert.True(farExits >= 10, farExits + " of 12 floors have the exit farther than most rooms");
     }
 
     // Turn 40 asks for new monsters; the outpost on floor 13 has none to place and no rooms of its own.

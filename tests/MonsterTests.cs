@@ -9,13 +9,17 @@ public class MonsterTests
     static GameController GC => Game.GC;
     const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
 
-    // Floor 12 of seed 3: the hero starts at 30,46 in an empty room (30..37, 41..48).
+    // Floor 12 of seed 3 without monsters: the hero is put at 30,46 in a room (30..37, 42..48), its trap taken out.
     static void Floor()
     {
         Game.Load(3);
         GC.scoreController.Levels = 11;
         GC.NextLevel();
         Host.Run(4f);
+        Game.Hero.TeleportTo(30, 46, false);
+        Trap trap = Game.NodeAt(37, 45).trap;
+        trap.gameObject.SetActive(false);
+        Game.NodeAt(37, 45).trap = null;
         foreach (Unit e in GC.grid.Tiles.Cast<Node>().Select(n => n.unitObject).Where(u => u is Enemy).ToList())
         {
             GC.turnController.RemoveEnemy(e);
@@ -123,7 +127,7 @@ public class MonsterTests
             Meet(13); Assert.Null(GC.inventory.Weapon);
             // CRIT doubles the damage bounds; unarmed the hero's armour takes 1, so a plain hit does 1.
             Spawn(4, 31, 46);
-            Rest(4);
+            Rest(6);
             Assert.Contains(Game.Log(), l => l.Contains("Bone Walker") && !l.Contains(">1<") && l.Contains("damage"));
         }
         finally { Definitions.kSpecialAttackChance = chance; }

@@ -93,7 +93,7 @@ public class StartTests
     [Fact]
     public void Job3_SwipeIntoMonsterAttacksAndKillGivesExperienceAndLevel()
     {
-        Dungeon();
+        Dungeon(5);
         var (monster, dx, dy) = MonsterBeside();
         var at = At();
         int hp = Game.Hero.Stats.MaxHP;

@@ -4,15 +4,12 @@ using UnityEngine;
 
 public class FastPool
 {
-    readonly string name;
     readonly GameObject prefab;
     readonly Stack<GameObject> cache = new Stack<GameObject>();
     readonly HashSet<GameObject> cached = new HashSet<GameObject>(ReferenceEqualityComparer.Instance);
-    GameObject holder;
 
-    internal FastPool(string name, GameObject prefab)
+    internal FastPool(GameObject prefab)
     {
-        this.name = name;
         this.prefab = prefab;
     }
 
@@ -33,13 +30,11 @@ public class FastPool
         return obj;
     }
 
-    // Deactivates the object and moves it under the pool's holder, out of the view it sat in.
+    // Deactivates the object and keeps it, where it stands, for reuse.
     public void FastDestroy(GameObject obj)
     {
         if (obj == null) return;
-        if (holder == null) holder = new GameObject("FastPool " + name);
         obj.SetActive(false);
-        obj.transform.SetParent(holder.transform, false);
         if (cached.Add(obj)) cache.Push(obj);
     }
 }
@@ -58,7 +53,7 @@ public class FastPoolManager : MonoBehaviour
     public static FastPool GetPool(int id, GameObject prefab = null, bool createIfNotExists = true)
     {
         if (!byId.TryGetValue(id, out FastPool pool) && createIfNotExists && prefab != null) {
-            pool = byId[id] = new FastPool(id.ToString(), prefab);
+            pool = byId[id] = new FastPool(prefab);
         }
         return pool;
     }
@@ -68,7 +63,7 @@ public class FastPoolManager : MonoBehaviour
     {
         if (prefab == null) return null;
         if (!byPrefab.TryGetValue(prefab, out FastPool pool) && createIfNotExists) {
-            pool = byPrefab[prefab] = new FastPool(prefab.name, prefab);
+            pool = byPrefab[prefab] = new FastPool(prefab);
         }
         return pool;
     }
