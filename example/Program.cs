@@ -29,6 +29,7 @@ public static class Program
     static GameObject canvas;
     static List<string> openViews = new List<string>();
     static List<KeyValuePair<GameObject, string>> logShown = new List<KeyValuePair<GameObject, string>>();
+    static Dictionary<GameObject, (string, Vector3)> floatsShown = new Dictionary<GameObject, (string, Vector3)>();
     static Dictionary<string, string> viewTexts = new Dictionary<string, string>();
     static Dictionary<string, int> errors = new Dictionary<string, int>();
     static string hudState, heroState;
@@ -196,13 +197,27 @@ public static class Program
             foreach (Transform t in gc.hud.logTextContainer.transform)
             {
                 TMP_Text text = t.GetComponent<TMP_Text>();
-                if (text == null || !t.gameObject.activeInHierarchy) continue;
-                var entry = new KeyValuePair<GameObject, string>(t.gameObject, text.text);
-                now.Add(entry);
-                if (!logShown.Any(e => e.Key == entry.Key && e.Value == entry.Value)) Console.WriteLine("log: " + Plain(entry.Value));
+                if (text != null && t.gameObject.activeInHierarchy) now.Add(new KeyValuePair<GameObject, string>(t.gameObject, text.text));
             }
+            // Lines go at the end and leave from the front (their pooled objects are reused): what follows the
+            // lines still shown from before is new, also when its text repeats.
+            int kept = Math.Min(logShown.Count, now.Count);
+            while (kept > 0 && !logShown.Skip(logShown.Count - kept).SequenceEqual(now.Take(kept))) kept--;
+            foreach (var entry in now.Skip(kept)) Console.WriteLine("log: " + Plain(entry.Value));
             logShown = now;
         }
+        // Floating texts over units (damage, "Missed", emoji): printed when one appears; a reused damage
+        // text starts again lower than it rose.
+        var floats = new Dictionary<GameObject, (string, Vector3)>();
+        foreach (GameObject go in Host.SceneObjects)
+        {
+            if (!go.activeInHierarchy || go.GetComponent<TextMeshFloatGone>() == null) continue;
+            var now = (go.GetComponent<TMP_Text>().text, go.transform.localPosition);
+            floats[go] = now;
+            if (!floatsShown.TryGetValue(go, out var was) || was.Item1 != now.Item1 || now.Item2.y < was.Item2.y || now.Item2.x != was.Item2.x)
+                Console.WriteLine("float: " + Plain(now.Item1) + " over " + Over(go));
+        }
+        floatsShown = floats;
         if (canvas != null)
         {
             var views = new List<string>();
@@ -218,6 +233,15 @@ public static class Program
             string d = UnityEngine.Debug.Lines[debugIndex];
             if (debugAll || d.StartsWith("Error") || d.StartsWith("Exception")) Console.WriteLine("debug: " + d);
         }
+    }
+
+    // The unit a floating text shows over: its parent (emoji), or the one on the tile below it.
+    static string Over(GameObject text)
+    {
+        Vector3 p = text.transform.position;
+        Unit u = text.transform.parent != null ? text.transform.parent.GetComponent<Unit>() : null;
+        if (u == null) u = Try(() => Game().grid.NodeFromCoordinates(Mathf.RoundToInt(p.x), Mathf.RoundToInt(p.y - 1)).unitObject);
+        return u != null ? u.name : Mathf.RoundToInt(p.x) + "," + Mathf.RoundToInt(p.y - 1);
     }
 
     // What changed at the end of a command: reports, view texts, HUD figures, the hero's spot.
@@ -250,6 +274,9 @@ public static class Program
             if (view.GetComponentInChildren<InventorySlotItem>() != null) Console.WriteLine("  slots: " + Slots(v));
             Console.WriteLine("  buttons: " + string.Join(" ", Buttons(view).Select(ButtonText)));
         }
+        // The HUD bars on screen now (Options shows experience and hunger), with their figures.
+        foreach (EnergyBarBase bar in new EnergyBarBase[] { Game().hud.ExpBar, Game().hud.HungerBar })
+            if (bar != null && bar.gameObject.activeInHierarchy) Console.WriteLine("  bar: " + Plain(bar.GetComponentInChildren<TMP_Text>().text) + " " + Bar(bar));
         GameObject hud = Child(canvas, "Hud");
         if (hud != null && hud.activeSelf) Console.WriteLine("  hud buttons: " + string.Join(" ", Buttons(hud).Select(ButtonText)));
         foreach (var l in logShown) Console.WriteLine("  log: " + Plain(l.Value));
@@ -259,7 +286,6 @@ public static class Program
     static string HudLine()
     {
         HudController h = Game().hud;
-        string Bar(EnergyBarBase bar) => bar == null ? "?" : bar.valueCurrent + "/" + bar.valueMax;
         string Text(string name)
         {
             GameObject go = Find(canvas, name);
@@ -272,6 +298,8 @@ public static class Program
             + string.Concat(Find(canvas, "StatusPanel").transform.Cast<Transform>().Where(s => s.gameObject.activeInHierarchy)
                 .Select(s => "  " + Plain(s.GetChild(2).GetComponent<TMP_Text>().text) + " " + Plain(s.GetChild(1).GetComponent<TMP_Text>().text)));
     }
+
+    static string Bar(EnergyBarBase bar) => bar == null ? "?" : bar.valueCurrent + "/" + bar.valueMax;
 
     // The game's state (a private field), whether a turn is being processed, and what holds the input focus.
     static string StateLine()

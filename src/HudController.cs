@@ -189,8 +189,8 @@ public class HudController : MonoBehaviour
 		noButton = conversationActions[0].GetComponent<Button>();
 		yesButton = conversationActions[1].GetComponent<Button>();
 
-		noButtonText = noButton.GetComponentInChildren<TextMeshProUGUI>();
-		yesButtonText = yesButton.GetComponentInChildren<TextMeshProUGUI>();
+		noButtonText = noButton.GetComponentInChildren<TextMeshProUGUI>(true);
+		yesButtonText = yesButton.GetComponentInChildren<TextMeshProUGUI>(true);
 		conversationButton = conversation.transform.GetChild(0).GetComponent<Button>();
 		itemInfoBoxController = itemInfoBox.GetComponent<ItemInfoBoxController>();
 

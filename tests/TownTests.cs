@@ -142,6 +142,7 @@ public class TownTests
         Game.Load();
         Game.Swipe(-1, 1); Game.Swipe(-1, 1); Game.Swipe(-1, 0, 1.5f); // 15,10 -> 13,12, into Marta at 12,12
         Assert.True(Game.Open("Conversation"));
+        Assert.False(Game.Open("ConversationYes") || Game.Open("ConversationNo"));   // no offer on the first talk
         Assert.Equal("Going down into the valley?", Said);
         Game.Tap("ConversationTap");
         Assert.Equal("Take this, you will need it more than me.", Said);
@@ -238,7 +239,9 @@ public class TownTests
         Assert.True(Game.Open("Gamble"));
         Game.Tap("GamblePaidSpin");
         Assert.Contains("I must hunt for more coins.", Game.Log());
-        Game.Tap("GambleSpin", 4f);
+        Host.TakeReports();
+        Game.Tap("GambleSpin", 4f);   // a spin for a video
+        Assert.Contains("ad: video", Host.TakeReports());
         Game.Tap("GambleTake");
         Assert.NotEqual(Definitions.kNoInventoryItem, GC.inventory.GetItem(1).item);
         GC.inventory.AddMoney(Definitions.kGambleCost);

@@ -149,8 +149,8 @@ public static class Hud
         ImageChild(tap, "Portrait");
         Label(tap, "ConversationText");
         Label(tap, "ConversationName");
-        GameObject no = MakeButton(conversation, "ConversationNo", "No").gameObject;
-        GameObject yes = MakeButton(conversation, "ConversationYes", "Yes").gameObject;
+        GameObject no = MakeButton(conversation, "ConversationNo", "No", null, false).gameObject;
+        GameObject yes = MakeButton(conversation, "ConversationYes", "Yes", null, false).gameObject;
         Set(hud, "conversation", conversation);
         Set(hud, "conversationActions", new GameObject[] { no, yes });
 
@@ -204,12 +204,14 @@ public static class Hud
         StartingBonusController bonus = gamble.AddComponent<StartingBonusController>();
         Set(bonus, "icon", ImageChild(gamble, "GambleIcon"));
         Set(bonus, "title", Label(gamble, "GambleTitle", "SPIN TO WIN! NO SPIN NO WIN!"));
-        Set(bonus, "desc", Label(gamble, "GambleDesc", "One free spin. More spins cost coins."));
+        Set(bonus, "desc", Label(gamble, "GambleDesc", "Spin for a video, or for coins."));
         Button take = MakeButton(gamble, "GambleTake", "Take", bonus.Take);
         Set(bonus, "takeButton", take.gameObject);
         Set(bonus, "takeText", take.transform.GetChild(0).GetComponent<TextMeshProUGUI>());
         Set(bonus, "paidSpin", MakeButton(gamble, "GamblePaidSpin", "Spin", bonus.RerollForSouls).gameObject);
-        Set(bonus, "adSpin", MakeButton(gamble, "GambleSpin", "Free spin", bonus.Roll).gameObject);
+        Button adSpin = MakeButton(gamble, "GambleSpin", "Spin for a video", m.ads.ShowVideoAd);
+        adSpin.onClick.AddPersistentListener(bonus.Roll);
+        Set(bonus, "adSpin", adSpin.gameObject);
         Set(bonus, "doneButton", MakeButton(gamble, "GambleDone", "Done", () => hud.ShowStartingBonus(false)).gameObject);
         Set(hud, "startingBonus", gamble);
 
