@@ -148,19 +148,12 @@ public class OnlineTests : IDisposable
         Assert.Contains(Debug.Lines, l => l.Contains("OnPurchaseFailed") && l.Contains("PaymentDeclined"));
         Game.Tap("RestorePurchases");
         Assert.Contains(Debug.Lines, l => l.StartsWith("RestorePurchases FAIL. Not supported on this platform"));
-    }
-
-    [Fact]
-    public void PaidStore_ProcessPurchaseAddsThePacksGems()
-    {
-        Game.Load();
-        StandardPurchasingModule.TestPaid = true;
-        Game.Tap("OptionsButton");
-        Game.Tap("GemShopButton");
-        Game.Tap("GemPacksTab");
-        Game.Tap("GemPack_2");
-        Assert.Equal(10 + 120, Game.GC.iapContent.Gems);
-        Assert.Contains("ProcessPurchase: PASS. Product: 'coin_pack_3'", Debug.Lines);
+        // A purchase handed over with a receipt of any kind: the validator has no key and refuses it.
+        Product pack = ((IStoreController)typeof(Purchase).GetField("m_StoreController", Any).GetValue(null)).products.WithID("coin_pack_3");
+        typeof(Product).GetProperty("receipt").SetValue(pack, "{\"Store\":\"StandIn\",\"TransactionID\":\"1\",\"ProductID\":\"coin_pack_3\",\"PurchaseDate\":\"2026-12-18T00:00:00Z\"}");
+        Game.GC.purchase.ProcessPurchase((PurchaseEventArgs)Activator.CreateInstance(typeof(PurchaseEventArgs), Any, null, new object[] { pack }, null));
+        Assert.Equal(10, Game.GC.iapContent.Gems);
+        Assert.Contains("Invalid receipt", Debug.Lines);
     }
 
     [Fact]

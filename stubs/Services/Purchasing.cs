@@ -1,10 +1,8 @@
 // Stand-in for Unity IAP, UnityEngine.Purchasing (not Unity's code): the store initializes with the configured
-// products and answers every purchase unpaid (OnPurchaseFailed). Only a test may set TestPaid so that a purchase
-// is paid and ProcessPurchase gets a receipt the stand-in CrossPlatformValidator can read.
+// products and answers every purchase unpaid (OnPurchaseFailed).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.Text.Json;
 
 namespace UnityEngine.Purchasing
 {
@@ -20,13 +18,13 @@ namespace UnityEngine.Purchasing
 
     public enum PurchaseFailureReason
     {
-        ProductUnavailable = 2,
-        PaymentDeclined = 5
+        ProductUnavailable,
+        PaymentDeclined
     }
 
     public enum InitializationFailureReason
     {
-        NoProductsAvailable = 1
+        NoProductsAvailable
     }
 
     public interface IPurchasingModule
@@ -63,15 +61,6 @@ namespace UnityEngine.Purchasing
 
     public class StandardPurchasingModule : IPurchasingModule
     {
-        // Test-only switch: when true a purchase is paid and goes to ProcessPurchase. Nothing outside the tests sets it;
-        // it goes back to false when the host unloads the scene.
-        public static bool TestPaid;
-
-        static StandardPurchasingModule()
-        {
-            Host.Unloading += () => TestPaid = false;
-        }
-
         public static StandardPurchasingModule Instance()
         {
             return new StandardPurchasingModule();
@@ -80,16 +69,14 @@ namespace UnityEngine.Purchasing
 
     public class ProductDefinition
     {
-        public ProductDefinition(string id, ProductType type)
+        public ProductDefinition(string id)
         {
             this.id = id;
             storeSpecificId = id;
-            this.type = type;
         }
 
         public string id { get; private set; }
         public string storeSpecificId { get; private set; }
-        public ProductType type { get; private set; }
     }
 
     public class ProductMetadata
@@ -116,7 +103,7 @@ namespace UnityEngine.Purchasing
         public ProductDefinition definition { get; private set; }
         public ProductMetadata metadata { get; private set; }
         public bool availableToPurchase { get; private set; }
-        public string receipt { get; internal set; }
+        public string receipt { get; private set; }
     }
 
     public class ProductCollection
@@ -155,7 +142,7 @@ namespace UnityEngine.Purchasing
 
         public ConfigurationBuilder AddProduct(string id, ProductType type)
         {
-            definitions.Add(new ProductDefinition(id, type));
+            definitions.Add(new ProductDefinition(id));
             return this;
         }
     }
@@ -181,7 +168,6 @@ namespace UnityEngine.Purchasing
 
         private readonly IStoreListener listener;
         private readonly ProductCollection collection;
-        private int transactions;
 
         public StandInStore(IStoreListener listener, List<ProductDefinition> definitions)
         {
@@ -207,19 +193,7 @@ namespace UnityEngine.Purchasing
                 listener.OnPurchaseFailed(product, PurchaseFailureReason.ProductUnavailable);
                 return;
             }
-            if (!StandardPurchasingModule.TestPaid)
-            {
-                listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
-                return;
-            }
-            transactions++;
-            product.receipt = JsonSerializer.Serialize(new Dictionary<string, string> {
-                { "Store", "StandIn" },
-                { "TransactionID", "standin." + transactions },
-                { "ProductID", product.definition.storeSpecificId },
-                { "PurchaseDate", DateTime.UtcNow.ToString("o", CultureInfo.InvariantCulture) }
-            });
-            listener.ProcessPurchase(new PurchaseEventArgs(product));
+            listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
         }
 
         public T GetExtension<T>() where T : IStoreExtension

@@ -1,9 +1,6 @@
 // Stand-in for Unity IAP receipt validation, UnityEngine.Purchasing.Security (not Unity's code): no keys, nothing
-// decoded; CrossPlatformValidator reads only the plain receipts of the stand-in store and throws IAPSecurityException otherwise.
+// decoded; CrossPlatformValidator, having no key, refuses every receipt with IAPSecurityException.
 using System;
-using System.Collections.Generic;
-using System.Globalization;
-using System.Text.Json;
 
 namespace UnityEngine.Purchasing.Security
 {
@@ -43,39 +40,13 @@ namespace UnityEngine.Purchasing.Security
 
     public class CrossPlatformValidator
     {
-        private class Receipt : IPurchaseReceipt
-        {
-            public string transactionID { get; set; }
-            public string productID { get; set; }
-            public DateTime purchaseDate { get; set; }
-        }
-
         public CrossPlatformValidator(byte[] googlePublicKey, byte[] appleRootCert, string appBundleId)
         {
         }
 
         public IPurchaseReceipt[] Validate(string unityIAPReceipt)
         {
-            try
-            {
-                Dictionary<string, string> r = JsonSerializer.Deserialize<Dictionary<string, string>>(unityIAPReceipt);
-                Receipt receipt = new Receipt {
-                    transactionID = r["TransactionID"],
-                    productID = r["ProductID"],
-                    purchaseDate = DateTime.Parse(r["PurchaseDate"], CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind)
-                };
-                if (r["Store"] != "StandIn" || string.IsNullOrEmpty(receipt.productID))
-                    throw new IAPSecurityException();
-                return new IPurchaseReceipt[] { receipt };
-            }
-            catch (IAPSecurityException)
-            {
-                throw;
-            }
-            catch (Exception)
-            {
-                throw new IAPSecurityException("unreadable receipt");
-            }
+            throw new IAPSecurityException("no key to check the receipt with");
         }
     }
 }
