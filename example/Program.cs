@@ -211,7 +211,7 @@ public static class Program
         var floats = new Dictionary<GameObject, (string, Vector3)>();
         foreach (GameObject go in Host.SceneObjects)
         {
-            if (!go.activeInHierarchy || go.GetComponent<TextMeshFloatGone>() == null) continue;
+            if (!go.activeInHierarchy || go.GetComponent<TextMeshFloatGone>() == null || string.IsNullOrEmpty(go.GetComponent<TMP_Text>().text)) continue;
             var now = (go.GetComponent<TMP_Text>().text, go.transform.localPosition);
             floats[go] = now;
             if (!floatsShown.TryGetValue(go, out var was) || was.Item1 != now.Item1 || now.Item2.y < was.Item2.y || now.Item2.x != was.Item2.x)
@@ -238,10 +238,11 @@ public static class Program
     // The unit a floating text shows over: its parent (emoji), or the one on the tile below it.
     static string Over(GameObject text)
     {
-        Vector3 p = text.transform.position;
+        int x = Mathf.RoundToInt(text.transform.position.x), y = Mathf.RoundToInt(text.transform.position.y - 1);
         Unit u = text.transform.parent != null ? text.transform.parent.GetComponent<Unit>() : null;
-        if (u == null) u = Try(() => Game().grid.NodeFromCoordinates(Mathf.RoundToInt(p.x), Mathf.RoundToInt(p.y - 1)).unitObject);
-        return u != null ? u.name : Mathf.RoundToInt(p.x) + "," + Mathf.RoundToInt(p.y - 1);
+        Node n = u == null ? Try(() => Game().grid.NodeFromCoordinates(x, y)) : null;
+        if (n != null) u = n.player ? Game().player : n.unitObject;
+        return u != null ? u.name : x + "," + y;
     }
 
     // What changed at the end of a command: reports, view texts, HUD figures, the hero's spot.
