@@ -1000,24 +1000,24 @@
           }
         }
 
-public enum UnitType {
-	NONE,
-	HUMAN,
-	UNDEAD,
-	PLANT,
-	BUG,
-	AIR
-}
+        public enum UnitType {
+          NONE,
+          HUMAN,
+          UNDEAD,
+          PLANT,
+          BUG,
+          AIR
+        }
 
-/// <summary>
-/// The six durations index UnitStats' six-slot array (0..5); MAX is their count.
-/// </summary>
-public enum UnitStatus {
-	BLIND,
-	HASTE,
-	SLOW,
-	BIND,
-	CONFUSE,
-	POISON,
-	MAX
-}
+        /// <summary>
+        /// The six durations index UnitStats' six-slot array (0..5); MAX is their count.
+        /// </summary>
+        public enum UnitStatus {
+          BLIND,
+          HASTE,
+          SLOW,
+          BIND,
+          CONFUSE,
+          POISON,
+          MAX
+        }

@@ -9,7 +9,7 @@ using UnityEngine;
 
 namespace DG.Tweening
 {
-    public enum ScrambleMode { None, Numerals = 4 }
+    public enum ScrambleMode { None, Numerals }
 
     public abstract class Tween
     {
@@ -118,7 +118,7 @@ namespace DG.Tweening
 
     public static class ShortcutExtensions
     {
-        public static Tweener DOText(this TMP_Text target, string endValue, float duration, bool richTextEnabled = true, ScrambleMode scrambleMode = ScrambleMode.None, string scrambleChars = null)
+        public static Tweener DOText(this TMP_Text target, string endValue, float duration, bool richTextEnabled = true, ScrambleMode scrambleMode = ScrambleMode.None)
         {
             endValue = endValue ?? "";
             return TweenManager.Start(new Tweener(), target, duration, t =>
@@ -138,7 +138,7 @@ namespace DG.Tweening
             });
         }
 
-        public static Sequence DOJump(this Transform target, Vector3 endValue, float jumpPower, int numJumps, float duration, bool snapping = false)
+        public static Sequence DOJump(this Transform target, Vector3 endValue, float jumpPower, int numJumps, float duration)
         {
             Vector3 start = target.position;
             int jumps = Math.Max(1, numJumps);
@@ -150,20 +150,20 @@ namespace DG.Tweening
             }));
         }
 
-        public static Tweener DOShakePosition(this Transform target, float duration, float strength = 1f, int vibrato = 10, float randomness = 90f, bool snapping = false, bool fadeOut = true)
+        public static Tweener DOShakePosition(this Transform target, float duration, float strength = 1f, int vibrato = 10)
         {
             return TweenManager.Start(new Tweener(), target, duration, TweenManager.AddOffset(target, t =>
             {
                 if (t >= 1f)
                     return Vector3.zero;
-                float s = strength * (fadeOut ? 1f - t : 1f);
+                float s = strength * (1f - t);
                 float a = 2f * (float)Math.PI * vibrato * t;
                 return new Vector3((float)Math.Sin(a) * s, (float)Math.Sin(a * 1.3f) * s, 0f);
             }));
         }
 
         // Finishes at once every tween on this target; returns how many.
-        public static int DOComplete(this Component target, bool withCallbacks = false)
+        public static int DOComplete(this Component target)
         {
             return TweenManager.Complete(target);
         }

@@ -7,18 +7,17 @@ namespace Mad
     public abstract class EnergyBarBase : MonoBehaviour
     {
         public int valueCurrent;
-        public int valueMin;
         public int valueMax = 100;
 
         public void SetValueCurrent(int value)
         {
-            valueCurrent = Mathf.Clamp(value, valueMin, valueMax);
+            valueCurrent = Mathf.Clamp(value, 0, valueMax);
         }
 
         public void SetValueMax(int value)
         {
             valueMax = value;
-            valueCurrent = Mathf.Clamp(valueCurrent, valueMin, valueMax);
+            valueCurrent = Mathf.Clamp(valueCurrent, 0, valueMax);
         }
     }
 }

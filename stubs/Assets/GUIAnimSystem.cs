@@ -1,7 +1,7 @@
 // Stand-in for the GUI Animator asset's GUIAnimSystem (not its code): MoveIn activates a view at once; MoveOut
 // deactivates it at the end of the frame (so Start and lookups made that frame still see it; a MoveIn before then
 // keeps it shown). Instance is set in Awake. GUIAnimEvents (stand-in only) lets the scene hang calls on a view's
-// "moved in" / "moved out", as the asset's inspector events do.
+// "moved out", as the asset's inspector events do.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
@@ -17,7 +17,6 @@ public class GUIAnimSystem : MonoBehaviour
 
     public float m_GUISpeed = 1f;
 
-    private readonly List<Transform> movingIn = new List<Transform>();
     private readonly List<Transform> movingOut = new List<Transform>();
 
     private void Awake()
@@ -29,22 +28,17 @@ public class GUIAnimSystem : MonoBehaviour
     {
         movingOut.Remove(trans);
         trans.gameObject.SetActive(true);
-        if (!movingIn.Contains(trans))
-            movingIn.Add(trans);
     }
 
     public void MoveOut(Transform trans, bool isRecursive)
     {
-        movingIn.Remove(trans);
         if (trans.gameObject.activeSelf && !movingOut.Contains(trans))
             movingOut.Add(trans);
     }
 
     private void LateUpdate()
     {
-        Transform[] ins = movingIn.ToArray();
         Transform[] outs = movingOut.ToArray();
-        movingIn.Clear();
         movingOut.Clear();
         foreach (Transform t in outs)
         {
@@ -55,20 +49,11 @@ public class GUIAnimSystem : MonoBehaviour
             if (ev != null)
                 ev.onMovedOut.Invoke();
         }
-        foreach (Transform t in ins)
-        {
-            if (t == null)
-                continue;
-            GUIAnimEvents ev = t.GetComponent<GUIAnimEvents>();
-            if (ev != null)
-                ev.onMovedIn.Invoke();
-        }
     }
 }
 
-// Stand-in only: a view's animation events, fired by GUIAnimSystem once the view has moved in / out.
+// Stand-in only: a view's animation event, fired by GUIAnimSystem once the view has moved out.
 public class GUIAnimEvents : MonoBehaviour
 {
-    public UnityEvent onMovedIn = new UnityEvent();
     public UnityEvent onMovedOut = new UnityEvent();
 }

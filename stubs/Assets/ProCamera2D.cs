@@ -1,6 +1,5 @@
 // Stand-in for the ProCamera2D asset's ProCamera2D and ProCamera2DShake (not its code): Instance is the one in the
-// scene, or one made on demand; camera targets are only recorded and a shake does nothing visible here.
-using System.Collections.Generic;
+// scene, or one made on demand; camera targets are accepted and a shake does nothing visible here.
 using UnityEngine;
 
 namespace Com.LuisPedroFonseca.ProCamera2D
@@ -19,11 +18,8 @@ namespace Com.LuisPedroFonseca.ProCamera2D
             }
         }
 
-        public List<Transform> CameraTargets = new List<Transform>();
-
         public void AddCameraTarget(Transform targetTransform)
         {
-            CameraTargets.Add(targetTransform);
         }
     }
 

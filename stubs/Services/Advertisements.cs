@@ -6,7 +6,7 @@ namespace UnityEngine.Advertisements
 {
     public enum ShowResult
     {
-        Finished = 2
+        Finished
     }
 
     public class ShowOptions

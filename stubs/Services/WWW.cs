@@ -24,10 +24,8 @@ namespace UnityEngine
             task = Task.Run(() => Fetch(client, url));
         }
 
-        public bool isDone { get { return task.IsCompleted; } }
-        public string error { get { return isDone ? err : null; } }
-        public byte[] bytes { get { return isDone ? body : new byte[0]; } }
-        public string text { get { return isDone ? Encoding.UTF8.GetString(body) : string.Empty; } }
+        public string error { get { return task.IsCompleted ? err : null; } }
+        public string text { get { return task.IsCompleted ? Encoding.UTF8.GetString(body) : string.Empty; } }
 
         // Simulated frames run far faster than the network, so the first poll waits for the reply (bounded by the timeout).
         public override bool keepWaiting
@@ -35,14 +33,14 @@ namespace UnityEngine
             get
             {
                 task.Wait(Timeout + TimeSpan.FromSeconds(1));
-                return !isDone;
+                return !task.IsCompleted;
             }
         }
 
         // Texture2D.LoadImage takes the image's size, as the engine resizes the texture to it.
         public void LoadImageIntoTexture(Texture2D tex)
         {
-            tex.LoadImage(bytes);
+            tex.LoadImage(task.IsCompleted ? body : new byte[0]);
         }
 
         public static string EscapeURL(string s)

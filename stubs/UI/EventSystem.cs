@@ -21,7 +21,6 @@ namespace UnityEngine.EventSystems
                     s_Current = new GameObject("EventSystem").AddComponent<EventSystem>();
                 return s_Current;
             }
-            set { s_Current = value; }
         }
 
         public GameObject currentSelectedGameObject { get; private set; }

@@ -7,7 +7,7 @@ namespace UnityEngine.UI
 {
     public class Selectable : UIBehaviour
     {
-        public bool interactable { get; set; } = true;
+        public bool interactable { get; } = true;
     }
 
     public class Button : Selectable
@@ -22,7 +22,6 @@ namespace UnityEngine.UI
         public ButtonClickedEvent onClick
         {
             get { return m_OnClick; }
-            set { m_OnClick = value; }
         }
     }
 

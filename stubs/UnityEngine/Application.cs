@@ -6,7 +6,7 @@ namespace UnityEngine
 {
     public enum RuntimePlatform
     {
-        OSXPlayer = 1, IPhonePlayer = 8, Android = 11
+        OSXPlayer, IPhonePlayer, Android
     }
 
     public static class Application

@@ -1,6 +1,4 @@
-// Stand-in for the Unity engine's Debug (not Unity's code): log lines are kept in Debug.Lines, not printed
-// unless Debug.Echo is set (then they go to stderr).
-using System;
+// Stand-in for the Unity engine's Debug (not Unity's code): log lines are kept in Debug.Lines, not printed.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -8,7 +6,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static List<string> Lines = new List<string>();
-        public static bool Echo;
 
         static Debug()
         {
@@ -18,7 +15,6 @@ namespace UnityEngine
         private static void Add(string line)
         {
             Lines.Add(line);
-            if (Echo) Console.Error.WriteLine(line);
         }
 
         public static void Log(object message) { Add(message == null ? "Null" : message.ToString()); }

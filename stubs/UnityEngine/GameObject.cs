@@ -13,7 +13,6 @@ namespace UnityEngine
         private Transform m_Transform;
 
         public string tag { get; set; } = "Untagged";
-        public int layer { get; set; }
 
         public GameObject(string name)
         {

@@ -70,11 +70,10 @@ namespace UnityEngine
             for (int i = 0; i < n; i++)
                 if (behaviours[i].started && behaviours[i].onEnabled) Send(behaviours[i], "Update");
             RunInvokes();
-            RunCoroutines(false);
+            RunCoroutines();
             n = behaviours.Count;
             for (int i = 0; i < n; i++)
                 if (behaviours[i].started && behaviours[i].onEnabled) Send(behaviours[i], "LateUpdate");
-            RunCoroutines(true);
             RunDestroys();
         }
 
@@ -279,19 +278,17 @@ namespace UnityEngine
                 c.waitFrame = Time.frameCount + 1;
                 c.waitTime = 0;
                 c.waitFor = y as Coroutine;
-                c.endOfFrame = y is WaitForEndOfFrame;
-                if (c.endOfFrame) c.waitFrame = Time.frameCount;
                 if (y is WaitForSeconds w) c.waitTime = Time.now + w.seconds;
                 return;
             }
         }
 
-        private static void RunCoroutines(bool endOfFrame)
+        private static void RunCoroutines()
         {
             int n = coroutines.Count;
             for (int i = 0; i < n; i++) {
                 Coroutine c = coroutines[i];
-                if (c.done || c.endOfFrame != endOfFrame || Time.frameCount < c.waitFrame || Time.now + 1e-5 < c.waitTime
+                if (c.done || Time.frameCount < c.waitFrame || Time.now + 1e-5 < c.waitTime
                     || (c.waitFor != null && !c.waitFor.done)) continue;
                 c.waitFor = null;
                 Advance(c);

@@ -6,16 +6,15 @@ namespace UnityEngine
 {
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
-    public enum DeviceOrientation { Portrait = 1, LandscapeLeft = 3 }
+    public enum DeviceOrientation { Portrait, LandscapeLeft }
 
     public enum KeyCode
     {
-        Escape = 27
+        Escape
     }
 
     public struct Touch
     {
-        public Vector2 position;
         public Vector2 deltaPosition;
         public TouchPhase phase;
     }
@@ -36,8 +35,8 @@ namespace UnityEngine
         internal static void QueueSwipe(Vector2 delta)
         {
             queued.Enqueue(new Touch { phase = TouchPhase.Began });
-            queued.Enqueue(new Touch { phase = TouchPhase.Moved, position = delta, deltaPosition = delta });
-            queued.Enqueue(new Touch { phase = TouchPhase.Ended, position = delta });
+            queued.Enqueue(new Touch { phase = TouchPhase.Moved, deltaPosition = delta });
+            queued.Enqueue(new Touch { phase = TouchPhase.Ended });
         }
 
         internal static void QueueKey(KeyCode key) => pressed.Add(key);

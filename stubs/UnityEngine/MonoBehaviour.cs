@@ -43,10 +43,6 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
-    public sealed class WaitForEndOfFrame : YieldInstruction
-    {
-    }
-
     // Polled once a frame through MoveNext; the coroutine resumes when keepWaiting turns false.
     public abstract class CustomYieldInstruction : IEnumerator
     {
@@ -61,7 +57,7 @@ namespace UnityEngine
         internal MonoBehaviour owner;
         internal string methodName;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
-        internal bool done, endOfFrame;
+        internal bool done;
         internal int waitFrame;
         internal double waitTime;
         internal Coroutine waitFor;

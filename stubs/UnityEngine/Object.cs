@@ -65,7 +65,7 @@ namespace UnityEngine
             Transform t = go.transform;
             if (parent is null || worldStays) {
                 t.localPosition = src.transform.position;
-                t.localRotation = src.transform.rotation;
+                t.rotation = src.transform.rotation;
             }
             if (parent is not null) t.SetParentRaw(parent, worldStays);
             if (pos.HasValue) {
@@ -81,7 +81,6 @@ namespace UnityEngine
             var go = new GameObject(src.name);
             if (src.transform is RectTransform) go.ReplaceTransform(src.transform.GetType());
             go.tag = src.tag;
-            go.layer = src.layer;
             go.m_Active = src.m_Active;
             go.transform.CopyFrom(src.transform);
             map[src] = go;

@@ -13,7 +13,7 @@ namespace UnityEngine
         public Vector3 eulerAngles
         {
             get => euler;
-            set => euler = new Vector3(Wrap(value.x), Wrap(value.y), Wrap(value.z));
+            private set => euler = new Vector3(Wrap(value.x), Wrap(value.y), Wrap(value.z));
         }
 
         public static Quaternion Euler(Vector3 angles) => new Quaternion { eulerAngles = angles };

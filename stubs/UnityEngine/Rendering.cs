@@ -1,8 +1,6 @@
 // Stand-in for the Unity engine's rendering, animation and 2D collider types (not Unity's code):
 // Renderer, SpriteRenderer, Sprite, Texture, Texture2D, Animator, RuntimeAnimatorController,
 // AnimatorOverrideController, Collider2D, BoxCollider2D, TextMesh, Gizmos. Nothing is drawn; state is kept.
-using System.Collections.Generic;
-
 namespace UnityEngine
 {
     public class Renderer : Component
@@ -68,13 +66,10 @@ namespace UnityEngine
     public class Sprite : Object
     {
         public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
-        public float pixelsPerUnit { get; private set; }
 
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            return new Sprite { texture = texture, rect = rect, pivot = pivot, pixelsPerUnit = pixelsPerUnit };
+            return new Sprite { texture = texture };
         }
     }
 
@@ -86,18 +81,15 @@ namespace UnityEngine
     {
     }
 
-    // Records parameters, the last trigger and the last state played.
+    // Takes triggers, parameters and states to play; nothing is animated.
     public class Animator : Behaviour
     {
         public RuntimeAnimatorController runtimeAnimatorController;
-        public string lastTrigger;
-        public string lastState;
-        private readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
 
-        public void SetTrigger(string name) { lastTrigger = name; }
-        public void SetBool(string name, bool value) { parameters[name] = value; }
-        public void SetFloat(string name, float value) { parameters[name] = value; }
-        public void Play(string stateName) { lastState = stateName; }
+        public void SetTrigger(string name) { }
+        public void SetBool(string name, bool value) { }
+        public void SetFloat(string name, float value) { }
+        public void Play(string stateName) { }
     }
 
     public class Collider2D : Behaviour

@@ -6,15 +6,12 @@ namespace UnityEngine
         internal static double now, realNow;
 
         public static float deltaTime { get; private set; }
-        public static float unscaledDeltaTime { get; private set; }
-        public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
 
         internal static void Advance(float dt)
         {
             frameCount++;
-            unscaledDeltaTime = dt;
-            deltaTime = dt * timeScale;
+            deltaTime = dt;
             now += deltaTime;
             realNow += dt;
         }
@@ -22,8 +19,7 @@ namespace UnityEngine
         internal static void Reset()
         {
             now = realNow = 0;
-            deltaTime = unscaledDeltaTime = 0f;
-            timeScale = 1f;
+            deltaTime = 0f;
             frameCount = 0;
         }
     }

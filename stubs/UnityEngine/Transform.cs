@@ -14,7 +14,6 @@ namespace UnityEngine
         private Vector3 m_LocalScale = Vector3.one;
 
         public Vector3 localPosition { get { return m_LocalPosition; } set { m_LocalPosition = value; } }
-        public Quaternion localRotation { get { return m_LocalRotation; } set { m_LocalRotation = value; } }
 
         public Vector3 position
         {
