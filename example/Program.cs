@@ -211,8 +211,9 @@ public static class Program
         var floats = new Dictionary<GameObject, (string, Vector3)>();
         foreach (GameObject go in Host.SceneObjects)
         {
-            if (!go.activeInHierarchy || go.GetComponent<TextMeshFloatGone>() == null || string.IsNullOrEmpty(go.GetComponent<TMP_Text>().text)) continue;
+            if (!go.activeInHierarchy || go.GetComponent<TextMeshFloatGone>() == null) continue;
             var now = (go.GetComponent<TMP_Text>().text, go.transform.localPosition);
+            if (string.IsNullOrEmpty(now.Item1)) continue;
             floats[go] = now;
             if (!floatsShown.TryGetValue(go, out var was) || was.Item1 != now.Item1 || now.Item2.y < was.Item2.y || now.Item2.x != was.Item2.x)
                 Console.WriteLine("float: " + Plain(now.Item1) + " over " + Over(go));
