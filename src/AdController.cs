@@ -59,7 +59,7 @@ public class AdController : MonoBehaviour {
         yield return hs_get;
 
 
-        if (hs_get.error != null || hs_get.text == string.Empty)
+        if (hs_get.error != null || hs_get.text.Split(',').Length < 4)
         {
             InitAdmob(true, true);
         }

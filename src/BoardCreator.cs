@@ -257,7 +257,7 @@ public class BoardCreator : Savable {
             if (room.type == RoomType.SHOP) {
                 Debug.Log(" SHOP");
                 Unit npc = AddNPC(room.keeperSpot.x, room.keeperSpot.y, 3);
-                if (npc == null) break;
+                if (npc == null) continue;
                 
                 (npc as Npc).StoreEntrance = room.shopDoor;
                 (npc as Npc).StoreSpot = new Vector3(room.keeperSpot.x, room.keeperSpot.y);

@@ -20,7 +20,7 @@ public class Grid : MonoBehaviour
 	
 	public bool[,] visibility;
 
-	float nodeDiameter;
+	float nodeDiameter = 1;
 	int gridSizeX, gridSizeY;
 	
 	Node nodeWithNoObject;

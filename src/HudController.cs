@@ -350,6 +350,8 @@ public class HudController : MonoBehaviour
 	{
 		if (show)
 		{
+			if (!autoHide)
+				StopCoroutine("HideHunger");
 			if (hungerBar.gameObject.activeInHierarchy)
 				return;
 
@@ -379,6 +381,8 @@ public class HudController : MonoBehaviour
 	{
 		if (show)
 		{
+			if (!autoHide)
+				CancelInvoke("HideExp");
 			if (expBar.gameObject.activeInHierarchy)
 				return;
 

@@ -90,11 +90,13 @@ public class InputManager : MonoBehaviour {
             if (touch.deltaPosition.sqrMagnitude > TOUCH_SENSIBILITY) {
               m_MoveDirection = Input.touches[0].deltaPosition;
               m_MoveDirection.Normalize();
+              m_Moved = true;
 
               if (m_MoveDirection.sqrMagnitude > 0.1f) {
                 if (GameController.instance.player.Stats.IsConfused()) {
                   m_MoveDirection.x = Random.Range(-1, 2);
                   m_MoveDirection.y = Random.Range(-1, 2);
+                  m_MoveDirection.Normalize();
                 }
 
                 //New 8 direction system
@@ -132,8 +134,6 @@ public class InputManager : MonoBehaviour {
                   return; // It was downright
                 }
               }
-
-              m_Moved = true;
             }
           }
           break;

@@ -131,6 +131,7 @@ public class Item : TileObject
         if (this.itemId < 0)
         {
             this.itemId = 0;
+            this.itemCategory = ItemCategory.misc;
             itemCategory = GameController.instance.miscItemList.items;
         }
         theItem = new InventoryItem(itemCategory[this.itemId]);
@@ -215,6 +216,12 @@ public class Item : TileObject
                         currentY = retY;
                     }
                 }
+                else
+                {
+                    pos = new Vector3(currentX, currentY);
+                    callback = StopThrow;
+                    break;
+                }
                 count++;
                 if (count > 1000)
                     break;
@@ -259,10 +266,13 @@ public class Item : TileObject
         {
             Node neighbourNode = GameController.instance.grid.FindNeighbourNodeWithoutTileObject(n);
             if (neighbourNode == null)
+            {
+                GameController.instance.turnController.ProcessTurn();
                 return;
+            }
             neighbourNode.tileObject = this;
             MyTween.Tweener.MoveTo(gameObject, actualPosition, neighbourNode.worldPosition, 0.05f, 0f, MyTween.Tweener.TweenerEaseType.EaseInOutSine, null);
-            if (n.shopTile)
+            if (neighbourNode.shopTile)
             {
                 GameController.instance.inventory.NeedToPay -= theItem.Price;
             }

@@ -32,7 +32,9 @@ public class ItemInfoBoxController : MonoBehaviour {
         ShowStorage(false);
         ShowBuySell(true);
         ShowCallback(false);
+        ShowShopPickup(false);
 
+        actions[5].GetComponent<Button>().onClick.RemoveAllListeners();
         actions[5].GetComponent<Button>().onClick.AddListener(() => { BuyItem(item, invItem); });
         actions[5].GetComponentInChildren<TextMeshProUGUI>(true).text = "Buy - " + invItem.Price;
 

@@ -97,8 +97,11 @@ public class Player : Unit {
 		if(petObject && !petObject.GetComponent<Pet>().Dead)
 		{
 			Node tempNode = GameController.instance.gridHelper.FindUnoccuipedNodeAround(currentX,currentY);
-			petObject.GetComponent<Pet>().TeleportToPlayer(tempNode.gridX,tempNode.gridY);
-			GameController.instance.turnController.AddEnemy(petObject.GetComponent<Unit>());
+			if(tempNode != null)
+			{
+				petObject.GetComponent<Pet>().TeleportToPlayer(tempNode.gridX,tempNode.gridY);
+				GameController.instance.turnController.AddEnemy(petObject.GetComponent<Unit>());
+			}
 		}
 		else{
 			petObject = null;
@@ -539,12 +542,16 @@ public class Player : Unit {
 
 	public void ShowWeapon()
 	{
+		if(!is3d)
+			return;
 		bool active = GameController.instance.inventory.Weapon == null ? false : true;
 		rHand.transform.GetChild(0).gameObject.SetActive(active);
 	}
 
 	public void ShowShield()
 	{
+		if(!is3d)
+			return;
 		bool active = GameController.instance.inventory.Armor == null ? false : true;
 		lHand.transform.GetChild(0).gameObject.SetActive(active);
 	}

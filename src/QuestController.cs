@@ -73,6 +73,7 @@ public class QuestController : Savable
         if (hs_post.error != null)
         {
             Debug.Log("rescuerequest failed " + hs_post.error);
+            yield break;
         }
 
         ES2.Save<string>(hs_post.text, "my_rescue_id");
@@ -122,7 +123,7 @@ public class QuestController : Savable
 
         yield return hs_get; // Wait until the download is done
 
-        if (hs_get.error != null && hs_get.text != string.Empty)
+        if (hs_get.error != null)
         {
         }
         else
@@ -187,7 +188,7 @@ public class QuestController : Savable
 
         yield return hs_get; // Wait until the download is done
 
-        if (hs_get.error != null && hs_get.text != string.Empty) {
+        if (hs_get.error != null) {
             
             GameController.instance.hud.ShowQuest(true);
         }

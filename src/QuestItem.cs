@@ -23,7 +23,7 @@ public class QuestItem : MonoBehaviour {
 	public void SetQuest(string qid, string mission, string name, string level, string flr, bool mine)
 	{
 		field.text = Definitions.HeroColor(name) + "\n<size=12>lv. "+level+", flr "+flr+"</size>";
-		this.level = int.Parse(flr);
+		this.level = int.Parse(level);
 		this.mission = mission;
 		this.qid = qid;
 		floor = int.Parse(flr);

@@ -7,11 +7,11 @@ public class ScoreController : Savable
 {
     [SerializeField] private TextMeshProUGUI enemies, items, levels, score, steps, highscore, level, weapon, armor, accessory;
 
-    private const int STATS = 6;
+    private const int STATS = 7;
 
     private int[] stats;
 
-    public int Coins { get {return stats[2];} }
+    public int Coins { get {return stats[6];} }
     public int Kills { get { return stats[3]; } set { stats[3] = value; } }
     public int Levels { get { return stats[5]; } set { stats[5] = value; } }
     public int Loot { get { return stats[4]; } set { stats[4] = value; } }
@@ -47,8 +47,8 @@ public class ScoreController : Savable
 
     public void AddCoin(int value=1)
     {
-        stats[2] += value;
-        GameController.instance.hud.SetCoinText(stats[2].ToString());
+        stats[6] += value;
+        GameController.instance.hud.SetCoinText(stats[6].ToString());
     }
 
     public void Reset()

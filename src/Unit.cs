@@ -434,7 +434,7 @@ public class Unit : Savable
 					foundPos = new Vector3 (checkX, checkY, 0);
 					break;
 				}
-				else if (nextNode.unitObject != null)
+				else if (nextNode.unitObject != null || nextNode.player)
 				{
 					foundPos = new  Vector3(checkX, checkY, 0);
 					break;
@@ -464,8 +464,8 @@ public class Unit : Savable
 			newNode.occupied = true;
 			newNode.player = true;
 		} else {
-			GameController.instance.gridHelper.OccupyNodeAtWorldSpace (actualPosition, null, this, true, statController.CanBeAttacked);
 			GameController.instance.gridHelper.FreeNodeAtWorldSpace (myLastPosition, true);
+			GameController.instance.gridHelper.OccupyNodeAtWorldSpace (actualPosition, null, this, true, statController.CanBeAttacked);
 		}
 
 		Action myAction =  () => {

@@ -82,7 +82,7 @@
           public UnitStats(int hp,bool canBeStunned,UnitType unitType,bool canFly,
           bool rangeAttack,int maxHP,int baseDmg,int baseMovesPerTurn,int movesPerTurn,int baseTurnsToMove,int turnsUntilMove,
           bool canBeAttacked,int sightRange,int stunRate,int exp, float hpRegen, float hpNext,int hungerSpeed,int nextHunger,int foodFull,
-          int level,bool isPlayer, bool canThrowItem,int attackSkill,int defenseSkill,int[] unitStatus) {
+          int level,bool isPlayer, bool canThrowItem,int attackSkill,int defenseSkill,int[] unitStatus,int armor,int myExp) {
             InitLevelRequirements();
             this.currentHP=hp;
             this.canBeStunned = canBeStunned;
@@ -110,6 +110,8 @@
             this.attackSkill = attackSkill;
             this.defenseSkill = defenseSkill;
             this.unitStatus = unitStatus;
+            this.armor = armor;
+            this.myExp = myExp;
           }
 
           /// <summary>

@@ -112,6 +112,10 @@ public class MonsterTests
             Assert.Equal(47, Game.Hero.currentY);
             Assert.Same(beetle, Game.NodeAt(30, 48).unitObject);
             Assert.False(Game.NodeAt(30, 48).player);
+            beetle.KnockBack(2); // toward the hero, with no room: it stays, and its tile stays taken
+            Host.Run(0.5f);
+            Assert.Equal(48, beetle.currentY);
+            Assert.True(Game.NodeAt(30, 48).occupied && Game.NodeAt(30, 48).unitObject == beetle);
             foreach (Enemy e in new[] { beetle, ogre }) { GC.turnController.RemoveEnemy(e); GC.gridHelper.FreeNodeAtWorldSpace(e.actualPosition, true); e.gameObject.SetActive(false); }
             Game.Swipe(0, -1);
             InventoryItem dagger = Give(GC.weaponList, 0, true);

@@ -120,6 +120,11 @@ public class OnlineTests : IDisposable
         Game.Tap("ClaimRescue"); // not rescued yet: nothing comes back
         Assert.Equal(ItemCategory.none, Game.GC.inventory.GetItem(0).actualItem.categoryId);
         Game.Tap("CloseQuests");
+        Proxy(9); // the server goes down: the board keeps what it listed
+        OpenBoard();
+        Assert.True(Shown("Quest_0"));
+        Game.Tap("CloseQuests");
+        Proxy(server.Port);
 
         Game.GC.quest.currentMission = "x";
         Game.GC.quest.currentMissionFloor = 4;
@@ -233,6 +238,8 @@ public class OnlineTests : IDisposable
         Game.Tap("Promo");
         Assert.Contains("url: market://details?id=com.talvoria.puzzlecastle", Reports());
         Game.Tap("Play");
+        Game.GC.quest.SubmitQuest("2:1:1:0:0:7:1:-1|", 4, "Ann", 3); // fails: nothing is kept to check later
+        Host.Run(2f);
         OpenBoard();
         Assert.True(Game.Open("QuestList"));
         Assert.False(Shown("Quest_0"));

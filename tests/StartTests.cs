@@ -88,6 +88,10 @@ public class StartTests
         Assert.True(Game.NodeAt(15, 9).visited);
         Assert.True(shadow.enabled);
         Assert.Equal(0.85f, fog.color.a, 2);
+
+        Host.Swipe(new Vector2(0f, -100f), 60); // a finger that keeps moving for a second: still one step
+        Host.Run(2f);
+        Assert.Equal((15, 18), At());
     }
 
     [Fact]
@@ -155,6 +159,12 @@ public class StartTests
         Assert.False(Game.Open("Inventory"));
         Game.Swipe(0, 1);
         Assert.Equal((15, 12), At());
+
+        Game.Hero.GainExp(1);    // the bars show and would hide themselves after 2 s
+        Game.Hero.Hungry(-10);
+        Game.Tap("OptionsButton");
+        Host.Run(2f);
+        Assert.True(Game.GC.hud.ExpBar.gameObject.activeInHierarchy && Game.GC.hud.HungerBar.gameObject.activeInHierarchy);
     }
 
     [Fact]

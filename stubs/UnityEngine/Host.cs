@@ -94,7 +94,7 @@ namespace UnityEngine
             return true;
         }
 
-        public static void Swipe(Vector2 delta) => Input.QueueSwipe(delta);
+        public static void Swipe(Vector2 delta, int moves = 1) => Input.QueueSwipe(delta, moves);
         public static void PressKey(KeyCode key) => Input.QueueKey(key);
         public static void SetOrientation(DeviceOrientation o) => Input.deviceOrientation = o;
 

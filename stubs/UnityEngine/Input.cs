@@ -31,11 +31,11 @@ namespace UnityEngine
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);
         public static DeviceOrientation deviceOrientation { get; internal set; } = DeviceOrientation.Portrait;
 
-        // One touch per frame: began, moved by delta, ended.
-        internal static void QueueSwipe(Vector2 delta)
+        // One touch per frame: began, moved by delta (for as many frames as the finger keeps moving), ended.
+        internal static void QueueSwipe(Vector2 delta, int moves)
         {
             queued.Enqueue(new Touch { phase = TouchPhase.Began });
-            queued.Enqueue(new Touch { phase = TouchPhase.Moved, deltaPosition = delta });
+            for (int i = 0; i < moves; i++) queued.Enqueue(new Touch { phase = TouchPhase.Moved, deltaPosition = delta });
             queued.Enqueue(new Touch { phase = TouchPhase.Ended });
         }
 

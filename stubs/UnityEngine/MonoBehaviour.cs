@@ -31,6 +31,8 @@ namespace UnityEngine
         public void StopCoroutine(string methodName) => Host.StopCoroutines(this, c => c.methodName == methodName);
 
         public void Invoke(string methodName, float time) => Host.Invoke(this, methodName, time, 0f);
+
+        public void CancelInvoke(string methodName) => Host.CancelInvoke(this, methodName);
     }
 
     public class YieldInstruction
