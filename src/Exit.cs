@@ -16,7 +16,7 @@ public class Exit : TileObject
 	public override void Init (Vector3 pos, int x, int y)
 	{
 		base.Init (pos, x, y);
-		sprite.flipY = UnityEngine.Random.Range(0, 2) == 0 ? true : false;
+		sprite.flipY = UnityEngine.Random.Range(0, 2) == 0;
 		if(UnityEngine.Random.Range(0, 2) == 0){
 			sprite.transform.Rotate(new Vector3(0,0,90));
 		}

@@ -51,8 +51,6 @@ public class Tile : MonoBehaviour {
 	}
 
 	public void Discovered (bool discovered = true) {
-		if (node.StoneWall) {
-		}
 		if (discovered) {
 			visited = true;
 			fog.enabled = true;
@@ -60,11 +58,11 @@ public class Tile : MonoBehaviour {
 			minimap.enabled = true;
 			fog.DOFade (0f, 0.5f);
 			// While seen, only walls with a roof keep it, so roofed interiors stay visible.
-			roof.enabled = node.IsWall && node.HasRoof ? true : false;	
+			roof.enabled = node.IsWall && node.HasRoof;	
 		} else {
 			roof.enabled = hasRoof;
 			fog.enabled = true;
-			minimap.enabled = visited ? true : false;
+			minimap.enabled = visited;
 			if (visited) {
 				// Visited tiles fade back to 0.85 fog. Never-visited tiles snap to opaque without
 				// a tween.

@@ -55,7 +55,7 @@ public class TileObject : MonoBehaviour {
 			GetComponent<BoxCollider2D> ().enabled = false;
 		} else {
 			sprite.enabled = false;
-			minimap.enabled = visited ? true : false;
+			minimap.enabled = visited;
 			GetComponent<BoxCollider2D> ().enabled = true;
 		}
 	}

@@ -80,8 +80,6 @@ public class Trap : TileObject {
 				base.Discovered (discovered);
 				if (discovered)
 					sprite.color = new Color (1, 1, 1, 0.4f);
-			} else {
-				
 			}
 		}
 	}
@@ -97,7 +95,7 @@ public class Trap : TileObject {
 			break;
 		case TrapType.Hunger:
 			if (unit.isPlayer) {
-				((Player)unit).Hungry (-20);
+				unit.Hungry (-20);
 				GameController.instance.hud.ShowHunger (true, true);
 				emoji = Definitions.Cursing ();
 			} else {
@@ -112,8 +110,6 @@ public class Trap : TileObject {
 				Invoke ("TeleportNextLevel", 1f);
 				GameController.instance.effects.PlayByEffectId (EffectsManager.Effect.portal, unit.actualPosition, 2f, null);			
 				emoji = Definitions.Cursing ();
-			} else {
-				
 			}
 			break;
 		case TrapType.Sleep:
@@ -137,7 +133,7 @@ public class Trap : TileObject {
 			if (unit.isPlayer) {
 				GameController.instance.turnController.Hunt ();
 				GameController.instance.soundController.PlaySfx (SFX.alert);
-				GameController.instance.hud.AddToLog (Definitions.ColorString ("You have been exposed!  You are being HUNTED!", ("red")));
+				GameController.instance.hud.AddToLog (Definitions.ColorString ("You have been exposed!  You are being HUNTED!", "red"));
 				
 				emoji = Definitions.Cursing ();
 			}

@@ -116,7 +116,7 @@ public class Unit : Savable
 
 	public void Discovered(bool discovered = true)
 	{ 
-		if(discovered == true)
+		if(discovered)
 		{
 			started = true;
 			if(state == UnitState.SLEEP){
@@ -542,7 +542,7 @@ public class Unit : Savable
 		}
 
 		if(model != null){
-			if(special == true){
+			if(special){
 				anim3d.Play ("Attack02");
 			}else{
 				anim3d.Play ("Attack01");
@@ -615,7 +615,7 @@ public class Unit : Savable
 					Emoji (Definitions.Cursing()); 
 				}
 
-				if (stun == true || (statController.CanBeStunned && UnityEngine.Random.Range (1, 101) <= attacker.StunRate)) {
+				if (stun || (statController.CanBeStunned && UnityEngine.Random.Range (1, 101) <= attacker.StunRate)) {
 					Stun ();
 				}
 			}

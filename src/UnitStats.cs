@@ -56,9 +56,9 @@
 
           private int defenseSkill;
 
-          private int[] unitStatus = new int[6];
+          private int[] unitStatus = new int[(int)global::UnitStatus.MAX];
 
-          private int myExp;
+          private int killedExp;
 
           private int armor;
 
@@ -82,7 +82,7 @@
           public UnitStats(int hp,bool canBeStunned,UnitType unitType,bool canFly,
           bool rangeAttack,int maxHP,int baseDmg,int baseMovesPerTurn,int movesPerTurn,int baseTurnsToMove,int turnsUntilMove,
           bool canBeAttacked,int sightRange,int stunRate,int exp, float hpRegen, float hpNext,int hungerSpeed,int nextHunger,int foodFull,
-          int level,bool isPlayer, bool canThrowItem,int attackSkill,int defenseSkill,int[] unitStatus,int armor,int myExp) {
+          int level,bool isPlayer, bool canThrowItem,int attackSkill,int defenseSkill,int[] unitStatus,int armor,int killedExp) {
             InitLevelRequirements();
             this.currentHP=hp;
             this.canBeStunned = canBeStunned;
@@ -111,7 +111,7 @@
             this.defenseSkill = defenseSkill;
             this.unitStatus = unitStatus;
             this.armor = armor;
-            this.myExp = myExp;
+            this.killedExp = killedExp;
           }
 
           /// <summary>
@@ -201,7 +201,7 @@
             this.rangeAttack = false;
             this.canBeAttacked = npc.canBeAttacked;
             this.sightRange = 15;
-            this.myExp = 5;
+            this.killedExp = 5;
             this.canThrowItem = false;
             this.armor = npc.armor;
             this.attackSkill = npc.attackSkill;
@@ -234,7 +234,7 @@
               rangeAttack = false;
               canBeAttacked = true;
               sightRange = 4;
-              myExp = 0;
+              killedExp = 0;
               exp = 0;
               level = 1;
               canThrowItem = true;
@@ -261,7 +261,7 @@
               rangeAttack = m.rangeAttack;
               canBeAttacked = m.canBeAttacked;
               sightRange = m.sightRange;
-              myExp = m.exp;
+              killedExp = m.exp;
               canThrowItem = m.canThrowItem;
               armor = m.armor;
               attackSkill = m.attackSkill;
@@ -422,9 +422,6 @@
           public int AttackSkill
           {
             get {
-              int bonus = 0;
-              float floatBonus = bonus == 0 ? 1 : 1;
-
               if(isPlayer) {
                 InventoryItem weapon = GameController.instance.inventory.Weapon;
                 InventoryItem accessory = GameController.instance.inventory.Accessory;
@@ -432,10 +429,10 @@
                 float weaponAccuracy = weapon != null ? weapon.AccuracyFactor : 1f;
                 float accessoryAccuracy = accessory != null ? accessory.AccuracyFactor : 1f;
 
-                return (int)((attackSkill + level) * floatBonus * weaponAccuracy * accessoryAccuracy);
+                return (int)((attackSkill + level) * weaponAccuracy * accessoryAccuracy);
               }
 
-              return (int)((attackSkill + level) * floatBonus);
+              return attackSkill + level;
             }
           }
 
@@ -446,7 +443,6 @@
           {
             get {
               if(isPlayer) {
-                InventoryItem armor = GameController.instance.inventory.Armor;
                 InventoryItem accessory = GameController.instance.inventory.Accessory;
 
                 float evasion = accessory != null ? accessory.EvasionFactor : 1f;
@@ -776,11 +772,11 @@
           /// The unit is healed to the new maximum only if it was already at full health.
           /// </summary>
           public void IncreaseMaxHP(int amount = 1) {
-            bool justPlaceholderVariable = baseHP == HP;
+            bool wasAtFullHP = baseHP == HP;
 
             baseHP += amount;
 
-            if(justPlaceholderVariable) {
+            if(wasAtFullHP) {
               HP = baseHP;
             }
           }
@@ -842,7 +838,7 @@
           public int KilledEXP
           {
             get {
-              return myExp;
+              return killedExp;
             }
           }
 
@@ -992,7 +988,6 @@
               if (isPlayer) {
                 armCalMin = MinArmor;
                 armCalMax = MaxArmor;
-              } else {
               }
             }
 
