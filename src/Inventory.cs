@@ -110,9 +110,9 @@ public class Inventory : Savable {
 				&& slot.actualItem.equipped) {
 				atLeastOneEquipped = true;
 				restoreCode += (int)slot.actualItem.categoryId;
-				restoreCode += ":" + (int)slot.actualItem.itemId;
-				restoreCode += ":" + (int)slot.actualItem.level;
-				restoreCode += ":" + (int)slot.actualItem.charges;
+				restoreCode += ":" + slot.actualItem.itemId;
+				restoreCode += ":" + slot.actualItem.level;
+				restoreCode += ":" + slot.actualItem.charges;
 				restoreCode += ":" + (slot.actualItem.cursed ? "1" : "0");
 				restoreCode += ":" + slot.actualItem.uniqueId;
 				restoreCode += ":" + (slot.actualItem.discovered ? "1" : "0");
@@ -170,13 +170,13 @@ public class Inventory : Savable {
 					continue;
 				}
 				ItemCategory cat = (ItemCategory)catValue;
-				System.Collections.ICollection itemList = InventoryItem.GetList (cat);
+				List<InventoryItem> itemList = InventoryItem.GetList (cat);
 				if (itemList == null || id < 0 || id >= itemList.Count) {
 					continue;
 				}
 				bool cursed = attributes[4] == "1";
 				bool discovered = attributes[6] == "1";
-				InventoryItem actual = new InventoryItem (InventoryItem.GetList (cat) [id]);
+				InventoryItem actual = new InventoryItem (itemList [id]);
 
 				actual.level = level;
 				actual.charges = charges;
@@ -200,9 +200,7 @@ public class Inventory : Savable {
 							actual.AddProperty ((ItemProperty)propValue);
 					}
 				}
-				if (!AddItem (actual)) {
-					
-				}
+				AddItem (actual);
 			}
 		}
 	}
@@ -262,7 +260,7 @@ public class Inventory : Savable {
 	}
 
 	public bool AddItem(InventoryItem theItem) {
-		bool sucessful = false;
+		bool successful = false;
 
 		if (theItem.IsMoney ()) {
 			AddMoney (theItem.value);
@@ -280,14 +278,14 @@ public class Inventory : Savable {
 					if (slot.actualItem.charges > Definitions.kArrowLimit) {
 						slot.actualItem.charges = Definitions.kArrowLimit;
 					}
-					sucessful = true;
+					successful = true;
                     RefreshSlot(i);
                     break;
 				}
 			}
 		}
 
-		if (!sucessful) {
+		if (!successful) {
 			// none left, add item to new slot
 			for (int i = 0; i < inventory.Count; i++) {
 				InventorySlot slot = inventory [i];
@@ -298,7 +296,7 @@ public class Inventory : Savable {
 					GameController.instance.scoreController.Loot += 1;
 					slot.item = theItem.itemId;
 					slot.actualItem = new InventoryItem (theItem);
-					sucessful = true;
+					successful = true;
 					if (theItem.needPay) {
 						NeedToPay += theItem.Price;
 					}
@@ -308,7 +306,7 @@ public class Inventory : Savable {
 			}
 		}
 
-		if (sucessful) {
+		if (successful) {
 			string msg = theItem.CTitle + " added to inventory.";
 			if (type == InventoryType.STORAGE) {
 				msg = theItem.CTitle + " added to storage.";
@@ -322,7 +320,7 @@ public class Inventory : Savable {
 			GameController.instance.hud.AddToLog (msg);
 		}
 
-		return sucessful;
+		return successful;
 	}
 
 	public bool RangeItemInUse {
@@ -335,8 +333,7 @@ public class Inventory : Savable {
 		if (equippedArrowSlot > -1) {
 			SelectedItem (equippedArrowSlot);
 			GameController.instance.ItemInUse ();
-			string text = "Select target to use.";
-			text = "Swipe direction to use.";
+			string text = "Swipe direction to use.";
 			GameController.instance.hud.ShowTargeting (true);
 			GameController.instance.hud.SetTargetingText (text);
 
@@ -530,11 +527,11 @@ public class Inventory : Savable {
 
 	InventorySlot GetFoodItem(bool notRottenOnly = false) {
 		List<InventorySlot> ins = new List<InventorySlot> (inventory);
-		foreach (InventorySlot item in inventory) {
-			if (item.item == Definitions.kNoInventoryItem ||
-				(!item.actualItem.IsFood () 
-				|| (notRottenOnly && item.actualItem.IsRotten()) || item.actualItem.itemId == -1)) {
-				ins.Remove (item);
+		foreach (InventorySlot slot in inventory) {
+			if (slot.item == Definitions.kNoInventoryItem ||
+				(!slot.actualItem.IsFood () 
+				|| (notRottenOnly && slot.actualItem.IsRotten()) || slot.actualItem.itemId == -1)) {
+				ins.Remove (slot);
 			}
 		}
 		
@@ -556,10 +553,10 @@ public class Inventory : Savable {
 
 	InventorySlot GetRandomUnequippedSlot(bool allItems = false) {
 		List<InventorySlot> ins = new List<InventorySlot> (inventory);
-		foreach (InventorySlot item in inventory) {
-			if (item.item == Definitions.kNoInventoryItem ||
-				((!allItems && item.actualItem.equipped) || item.actualItem.itemId == -1)) {
-				ins.Remove (item);
+		foreach (InventorySlot slot in inventory) {
+			if (slot.item == Definitions.kNoInventoryItem ||
+				((!allItems && slot.actualItem.equipped) || slot.actualItem.itemId == -1)) {
+				ins.Remove (slot);
 			}
 		}
 		if (ins.Count <= 0) {
@@ -629,22 +626,22 @@ public class Inventory : Savable {
 			return false;
 		}
 
-		bool sucessful = false;
+		bool successful = false;
 		if (item.IsWeapon()) {
-			sucessful = EquipWeapon (item, slot);
+			successful = EquipWeapon (item, slot);
 			if (loaded)
 				GameController.instance.player.ShowWeapon ();
 		} else if (item.IsArmor ()) {
-			sucessful = EquipArmor (item, slot);
+			successful = EquipArmor (item, slot);
 			if (loaded)
 				GameController.instance.player.ShowShield ();
 		} else if (item.IsAccessory ()) {
-			sucessful = EquipAccessory (item, slot);
+			successful = EquipAccessory (item, slot);
 		} else if(item.IsArrow()) {
-			sucessful = EquipArrow(item, slot);
+			successful = EquipArrow(item, slot);
 		}
 
-		return sucessful;
+		return successful;
 	}
 
 	public void ForceUnequipAll() {
@@ -658,26 +655,26 @@ public class Inventory : Savable {
 
 	public bool UnequipItem(InventoryItem item)
 	{
-		bool sucessful = false;
+		bool successful = false;
 		if (!item.IsArmor () && !item.IsWeapon () && !item.IsAccessory () && !item.IsArrow()) {
 			return true;
 		}
 		if (item.IsEquipable ()) {
 			if (item.IsWeapon ()) {
-				sucessful = UnequipWeapon (item);
+				successful = UnequipWeapon (item);
 				if (loaded)
 					GameController.instance.player.ShowWeapon ();
 			} else if (item.IsArmor ()) {
-				sucessful = UnequipArmor (item);
+				successful = UnequipArmor (item);
 				if (loaded)
 					GameController.instance.player.ShowShield ();
 			} else if (item.IsAccessory ()) {
-				sucessful = UnequipAccessory (item);
+				successful = UnequipAccessory (item);
 			} else if(item.IsArrow()) {
-				sucessful = UnequipArrow(item);
+				successful = UnequipArrow(item);
 			}
 		}
-		return sucessful;
+		return successful;
 	}
 
 	private bool UnequipWeapon(InventoryItem item)

@@ -200,7 +200,7 @@ public class InventoryItem
 
     private void GenerateCursed()
     {
-        cursed = UnityEngine.Random.value < Definitions.kCursedItemRate ? true : false;
+        cursed = UnityEngine.Random.value < Definitions.kCursedItemRate;
     }
 
     private void GenerateCharges()

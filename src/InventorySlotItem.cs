@@ -19,7 +19,7 @@ public class InventorySlotItem : MonoBehaviour
     int x, y;
     int inventorySlotIndex;
 
-    InventorySlot item;
+    InventorySlot slot;
     bool isStorage = false;
 
     private void Awake()
@@ -47,17 +47,17 @@ public class InventorySlotItem : MonoBehaviour
         name = "InventorySlot_" + inventorySlotIndex;
     }
 
-    public void LoadItem(InventorySlot _item = null)
+    public void LoadItem(InventorySlot _slot = null)
     {
         Inventory inventory = isStorage ? GameController.instance.storage : GameController.instance.inventory;
         
-        if (_item == null)
+        if (_slot == null)
         {
-            item = inventory.GetItem(inventorySlotIndex);
+            slot = inventory.GetItem(inventorySlotIndex);
         }
         else
         {
-            item = _item;
+            slot = _slot;
         }
 
         LoadItemImage();
@@ -69,12 +69,12 @@ public class InventorySlotItem : MonoBehaviour
         Inventory inventory = isStorage ? GameController.instance.storage : GameController.instance.inventory;
 
         //ignore if we are clicking an empty box
-        if (item.item <= Definitions.kNoInventoryItem)
+        if (slot.item <= Definitions.kNoInventoryItem)
             return;
 
         if (isStorage)
         {
-            GameController.instance.hud.ItemInfoBox.ShowInfoBox(inventorySlotIndex, item.actualItem, true);
+            GameController.instance.hud.ItemInfoBox.ShowInfoBox(inventorySlotIndex, slot.actualItem, true);
         }
         else
         { 
@@ -82,7 +82,7 @@ public class InventorySlotItem : MonoBehaviour
             if (GameController.instance.IsItemInUse())
             {
                 InventoryItem itemToUse = inventory.GetSelectedItem;
-                if(itemToUse.UseItemOnCurrentItem(item.actualItem))
+                if(itemToUse.UseItemOnCurrentItem(slot.actualItem))
                 {
                     Refresh();
                     GameController.instance.soundController.PlaySfx(SFX.rollDone);
@@ -96,20 +96,20 @@ public class InventorySlotItem : MonoBehaviour
             }
             else if (!GameController.instance.IsGameOver()) //show item info box
             {
-                GameController.instance.hud.ItemInfoBox.ShowInfoBox(inventorySlotIndex, item.actualItem, false);
+                GameController.instance.hud.ItemInfoBox.ShowInfoBox(inventorySlotIndex, slot.actualItem, false);
             }
         }
     }
 
     private void LoadItemImage()
     {
-        if (item.item <= Definitions.kNoInventoryItem)
+        if (slot.item <= Definitions.kNoInventoryItem)
         {
             slotItem.enabled = false;
         }
         else
         {
-            slotItem.sprite = item.actualItem.itemIcon;
+            slotItem.sprite = slot.actualItem.itemIcon;
             slotItem.enabled = true;
         }
     }
@@ -122,19 +122,19 @@ public class InventorySlotItem : MonoBehaviour
 
     private void ItemLevel()
     {
-        if (item.actualItem.discovered && (item.actualItem.IsWeapon() || item.actualItem.IsArmor()))
+        if (slot.actualItem.discovered && (slot.actualItem.IsWeapon() || slot.actualItem.IsArmor()))
         {
-            itemLevel.text = item.actualItem.Level;
+            itemLevel.text = slot.actualItem.Level;
             itemLevel.enabled = true;
         }
-        else if(item.actualItem.discovered && (item.actualItem.IsMagicBall() || item.actualItem.IsArrow()))
+        else if(slot.actualItem.discovered && (slot.actualItem.IsMagicBall() || slot.actualItem.IsArrow()))
         {
-            itemLevel.text = item.actualItem.charges.ToString();
+            itemLevel.text = slot.actualItem.charges.ToString();
             itemLevel.enabled = true;
         }
         else
         {
-            itemLevel.text = item.actualItem.Level;
+            itemLevel.text = slot.actualItem.Level;
             itemLevel.enabled = false;
         }
     }
@@ -143,28 +143,28 @@ public class InventorySlotItem : MonoBehaviour
     {
         cost.enabled = false;
         slotImage.color = Definitions.SlotCol;
-        if (item.item == Definitions.kNoInventoryItem || item.actualItem == null)
+        if (slot.item == Definitions.kNoInventoryItem || slot.actualItem == null)
         {
             equipped.enabled = false;
             return;
         }
-        equipped.enabled = (item.actualItem.equipped);
+        equipped.enabled = (slot.actualItem.equipped);
 
-        if (item.actualItem.needPay)
+        if (slot.actualItem.needPay)
         {
-            cost.text = Definitions.CoinText(item.actualItem.Price.ToString());
+            cost.text = Definitions.CoinText(slot.actualItem.Price.ToString());
             cost.enabled = true;
 
         }
-        else if (item.locked)
+        else if (slot.locked)
         {
             slotImage.color = Definitions.LockedCol;
         }
-        else if (item.actualItem.discovered && item.actualItem.cursed)
+        else if (slot.actualItem.discovered && slot.actualItem.cursed)
         {
             slotImage.color = Definitions.CursedCol;
         }
-        else if (!item.actualItem.discovered)
+        else if (!slot.actualItem.discovered)
         {
             slotImage.color = Definitions.DiscoverCol;
         }

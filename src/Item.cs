@@ -125,16 +125,16 @@ public class Item : TileObject
             }
         }
             
-        List<InventoryItem> itemCategory = InventoryItem.GetList(categoryId);
+        List<InventoryItem> categoryItems = InventoryItem.GetList(categoryId);
         this.itemCategory = categoryId;
         this.itemId = itemId >= 0 ? itemId : ItemRoller.RollItem(categoryId, GameController.instance.scoreController.Levels, shop);
         if (this.itemId < 0)
         {
             this.itemId = 0;
             this.itemCategory = ItemCategory.misc;
-            itemCategory = GameController.instance.miscItemList.items;
+            categoryItems = GameController.instance.miscItemList.items;
         }
-        theItem = new InventoryItem(itemCategory[this.itemId]);
+        theItem = new InventoryItem(categoryItems[this.itemId]);
     }
 
     protected override void Remove(bool freeNode = true)
@@ -190,12 +190,12 @@ public class Item : TileObject
             int count = 0;
             while (true)
             {
-                int retX = currentX + x;
-                int retY = currentY + y;
+                int nextX = currentX + x;
+                int nextY = currentY + y;
 
-                if (GameController.instance.grid.PosInBound(retX, retY))
+                if (GameController.instance.grid.PosInBound(nextX, nextY))
                 {
-                    Node toCheck = GameController.instance.grid.NodeFromCoordinates(retX, retY);
+                    Node toCheck = GameController.instance.grid.NodeFromCoordinates(nextX, nextY);
                     if (!toCheck.walkable)
                     {
                         pos = new Vector3(currentX, currentY);
@@ -204,16 +204,16 @@ public class Item : TileObject
                     }
                     else if (toCheck.unitObject != null)
                     {
-                        currentX = retX;
-                        currentY = retY;
-                        pos = new Vector3(retX, retY);
+                        currentX = nextX;
+                        currentY = nextY;
+                        pos = new Vector3(nextX, nextY);
                         callback = ThrowItemAt;
                         break;
                     }
                     else
                     {
-                        currentX = retX;
-                        currentY = retY;
+                        currentX = nextX;
+                        currentY = nextY;
                     }
                 }
                 else

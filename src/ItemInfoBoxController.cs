@@ -103,7 +103,7 @@ public class ItemInfoBoxController : MonoBehaviour {
     }
 
     private void ShowAttributes(InventoryItem item, bool forceHide = false) {
-        bool clearAttr = forceHide ? true : !item.discovered || item.IsAccessory();
+        bool clearAttr = forceHide || !item.discovered || item.IsAccessory();
 
         attributes.transform.GetChild(0).gameObject.SetActive(clearAttr ? false : item.ContainsProperty(ItemProperty.undead));
         attributes.transform.GetChild(1).gameObject.SetActive(clearAttr ? false : item.ContainsProperty(ItemProperty.lifeleech));
@@ -117,7 +117,7 @@ public class ItemInfoBoxController : MonoBehaviour {
 
         attributes.transform.GetChild(8).gameObject.SetActive(clearAttr ? false : item.ContainsProperty(ItemProperty.accuracy));
         attributes.transform.GetChild(9).gameObject.SetActive(clearAttr ? false : item.cursed);
-        attributes.transform.GetChild(10).gameObject.SetActive(!forceHide && !item.discovered ? true : false);
+        attributes.transform.GetChild(10).gameObject.SetActive(!forceHide && !item.discovered);
         attributes.transform.GetChild(11).gameObject.SetActive(clearAttr ? false : item.ContainsProperty(ItemProperty.antiAir));
 
         attributes.transform.GetChild(12).gameObject.SetActive(clearAttr ? false : item.ContainsProperty(ItemProperty.plantKiller));
