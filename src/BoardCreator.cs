@@ -212,18 +212,18 @@ public class BoardCreator : Savable {
 
                 if(node.loadNpcId > -1) {
                     int[] npcAdds = node.npcAdditionals;
-                    Unit npc = AddNPC(x, y, node.loadNpcId, npcAdds[0] == 1 ? true : false);
+                    Unit npc = AddNPC(x, y, node.loadNpcId, npcAdds[0] == 1);
                     (npc as Npc).StoreEntrance = node.shopDoor;
                     (npc as Npc).StoreSpot = node.shopStand;
                     (npc as Npc).State = (UnitState)npcAdds[1];
-                    (npc as Npc).Free = npcAdds[2] == 1 ? true : false;
+                    (npc as Npc).Free = npcAdds[2] == 1;
                 }
 
                 if(node.loadItem != null) {
                     Item item = AddItem(x, y, (ItemCategory)node.loadItem[0], node.loadItem[1], node.shopTile, false);
                     item.ActualItem.level = node.loadItem[2];
                     item.ActualItem.charges = node.loadItem[3];
-                    item.ActualItem.cursed = node.loadItem[4] == 1 ? true : false;
+                    item.ActualItem.cursed = node.loadItem[4] == 1;
                 }
 
                 if(node.loadTrap > -1) {
@@ -341,11 +341,11 @@ public class BoardCreator : Savable {
         return 4 + GameController.instance.scoreController.Levels % 5 + UnityEngine.Random.Range(0, 6);
     }
 
-    public void Respawner(int enemies) {
+    public void Respawner(int enemyCount) {
         int lvl = GameController.instance.scoreController.Levels;
         if (lvl == 0 || lvl == 5 || lvl == 13) return;
 
-        if (enemies < EnemyCount()) {
+        if (enemyCount < EnemyCount()) {
             Point p = RandomUnoccupiedPoint();
             if (grid.visibility[p.x, p.y]) {
                 do {
@@ -561,9 +561,9 @@ public class BoardCreator : Savable {
 
     private void AddItems() {
         int count = 5;
-        InventoryItem item = GameController.instance.inventory.Accessory;
-        float treasureBonus = item != null ? item.Treasure : 0f;
-        float luckBonus = item != null ? item.Luck : 0f;
+        InventoryItem accessory = GameController.instance.inventory.Accessory;
+        float treasureBonus = accessory != null ? accessory.Treasure : 0f;
+        float luckBonus = accessory != null ? accessory.Luck : 0f;
         float p = 0.4f + treasureBonus;
 
         accessoriesTable.rdsProbability = Definitions.kAccessProb + luckBonus;
@@ -576,9 +576,9 @@ public class BoardCreator : Savable {
         }
 
         table.rdsCount = count;
-        foreach (RDSItem _item in table.rdsResult) {
-            Point p2 = RandomUnoccupiedPoint(true);
-            AddItem(p2.x, p2.y, _item.Item.categoryId, _item.Item.itemId, false, true);
+        foreach (RDSItem rdsItem in table.rdsResult) {
+            Point point = RandomUnoccupiedPoint(true);
+            AddItem(point.x, point.y, rdsItem.Item.categoryId, rdsItem.Item.itemId, false, true);
         }
     }
 
@@ -784,9 +784,9 @@ public class BoardCreator : Savable {
 
     private bool AddTrap(int x, int y, TrapType trapId) {
         if (grid.NodeFromCoordinates(x, y).trap == null) {
-            GameObject tObj = FastPoolManager.GetPool(Definitions.kTrapPoolId).FastInstantiate();
-            tObj.GetComponent<Trap>().Init(new Vector3(x, y, 0f), x, y, trapId);
-            traps.Add(tObj);
+            GameObject trapObject = FastPoolManager.GetPool(Definitions.kTrapPoolId).FastInstantiate();
+            trapObject.GetComponent<Trap>().Init(new Vector3(x, y, 0f), x, y, trapId);
+            traps.Add(trapObject);
             return true;
         }
         return false;
@@ -794,11 +794,11 @@ public class BoardCreator : Savable {
 
     private bool AddEnemy(int x, int y) {
         if (grid.NodeFromCoordinates(x, y).unitObject == null && !grid.NodeFromCoordinates(x, y).player) {
-            GameObject eObj = FastPoolManager.GetPool(Definitions.kEnemyPoolId).FastInstantiate();
-            Unit enemy = eObj.GetComponent<Enemy>();
+            GameObject enemyObject = FastPoolManager.GetPool(Definitions.kEnemyPoolId).FastInstantiate();
+            Unit enemy = enemyObject.GetComponent<Enemy>();
             enemy.Init(x, y);
             GameController.instance.turnController.AddEnemy(enemy);
-            enemies.Add(eObj);
+            enemies.Add(enemyObject);
             return true;
         }
         return false;
@@ -813,21 +813,21 @@ public class BoardCreator : Savable {
     private Item AddItem(int x, int y, ItemCategory category = ItemCategory.none, int id = -1,
         bool needPay = false, bool newItem = true) {
         if (grid.NodeFromCoordinates(x, y).tileObject == null) {
-            GameObject item = FastPoolManager.GetPool(Definitions.kItemPoolId).FastInstantiate();
-            Item i = item.GetComponent<Item>();
-            i.Init(new Vector3(x, y, 0f), x, y, category, id, false, needPay, newItem);
-            items.Add(item);
-            return i;
+            GameObject itemObject = FastPoolManager.GetPool(Definitions.kItemPoolId).FastInstantiate();
+            Item item = itemObject.GetComponent<Item>();
+            item.Init(new Vector3(x, y, 0f), x, y, category, id, false, needPay, newItem);
+            items.Add(itemObject);
+            return item;
         }
         return null;
     }
 
-    public void DropItem(int x, int y, InventoryItem _item) {
-        GameObject item = FastPoolManager.GetPool(Definitions.kItemPoolId).FastInstantiate();
-        Item i = item.GetComponent<Item>();
-        i.Init(new Vector3(x, y, 0f), x, y, _item.categoryId, _item.itemId, true, false, false);
-        i.ActualItem = _item;
-        i.ThrowItemTo(0, 0);
+    public void DropItem(int x, int y, InventoryItem inventoryItem) {
+        GameObject itemObject = FastPoolManager.GetPool(Definitions.kItemPoolId).FastInstantiate();
+        Item item = itemObject.GetComponent<Item>();
+        item.Init(new Vector3(x, y, 0f), x, y, inventoryItem.categoryId, inventoryItem.itemId, true, false, false);
+        item.ActualItem = inventoryItem;
+        item.ThrowItemTo(0, 0);
     }
 
     private void InstantiateTiles() {

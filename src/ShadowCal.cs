@@ -82,24 +82,24 @@ public class ShadowCal : MonoBehaviour {
 		for (int x = 0; x < GameController.instance.board.columns; x++) {
 			for (int y = 0; y < GameController.instance.board.rows; y++) {
 				if (prevgrid [x, y] != fov [x, y] || fov [x, y]) {					
-					Node tmpnode = GameController.instance.gridHelper.NodeAtCoordinates (x, y);
+					Node node = GameController.instance.gridHelper.NodeAtCoordinates (x, y);
 					if (fov [x, y]) {						
-						tmpnode.visited = true;
+						node.visited = true;
 					}
-					if (tmpnode.tileObject != null) {
-						tmpnode.tileObject.Discovered (fov [x, y]);
+					if (node.tileObject != null) {
+						node.tileObject.Discovered (fov [x, y]);
 					}
-					if (tmpnode.tile != null) {
-						tmpnode.tile.Discovered (fov [x, y]);
+					if (node.tile != null) {
+						node.tile.Discovered (fov [x, y]);
 					}
-					if (tmpnode.unitObject != null) {
-						tmpnode.unitObject.Discovered (fov [x, y]);
+					if (node.unitObject != null) {
+						node.unitObject.Discovered (fov [x, y]);
 					}
-					if (tmpnode.exit) {
-						tmpnode.exit.Discovered (fov [x, y]);
+					if (node.exit) {
+						node.exit.Discovered (fov [x, y]);
 					}
-					if (tmpnode.trap != null) {
-						tmpnode.trap.Discovered (fov [x, y]);
+					if (node.trap != null) {
+						node.trap.Discovered (fov [x, y]);
 					}
 				}
 			}	
@@ -122,15 +122,14 @@ public class ShadowCal : MonoBehaviour {
 				float z = (float)col/row;
 				float z1 = z - spread;
 				float z2 = z + spread;
-				int adr = ay * (GameController.instance.board.columns)+ax;
-				Node tmpnode = GameController.instance.gridHelper.NodeAtCoordinates (ax, ay);
+				Node node = GameController.instance.gridHelper.NodeAtCoordinates (ax, ay);
 				// A cell stays hidden only when its centre and both edges are shadowed.
 				if( obs.isBlocked( z) && obs.isBlocked( z1) && obs.isBlocked( z2)) {
 				} else {					
 					fov[ax, ay] = true;
 				}
 				// Walls and doors shadow the cells behind them even if they are unseen themselves.
-				if( !tmpnode.walkable || tmpnode.IsDoor) {
+				if( !node.walkable || node.IsDoor) {
 					obs.add(z1, z2);
 				}
 			}
