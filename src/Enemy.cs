@@ -16,7 +16,7 @@ public class Enemy : Unit
 	/// <summary>
 	/// Paths with more nodes than this are not followed, and the turn just ends.
 	/// </summary>
-	private int range = 50;
+	private int maxPathLength = 50;
 	private bool hasRoomPath;
 	private bool playerSearch;
 	
@@ -52,7 +52,7 @@ public class Enemy : Unit
 		}
 		
 		// The monster type is chosen from the current floor count.
-		enemyBase = (MonsterList.Monster) GameController.instance.monsterList.GetMonsterByFloor(GameController.instance.scoreController.Levels);
+		enemyBase = GameController.instance.monsterList.GetMonsterByFloor(GameController.instance.scoreController.Levels);
 		
 		if(!is3d){
 			anim.runtimeAnimatorController = enemyBase.anim;
@@ -133,30 +133,30 @@ public class Enemy : Unit
 		if(statController.RangeAttack){
 			if(currentX == target.currentX || currentY == target.currentY){
 				bool pathClear = true;
-				int _x = 0;
-				int _y = 0;
+				int dirX = 0;
+				int dirY = 0;
 				
 				if(currentX == target.currentX){
 					if(currentY > target.currentY){
-						_y = -1;		
+						dirY = -1;		
 					}
 					else{
-						_y = 1;
+						dirY = 1;
 					}
 				}	
 				else if(currentX > target.currentX){
-					_x = -1;		
+					dirX = -1;		
 				}
 				else{
-					_x = 1;		
+					dirX = 1;		
 				}
 				
 				int posX = currentX;
 				int posY = currentY;
 				
 				while(true){
-					posX += _x;
-					posY += _y;
+					posX += dirX;
+					posY += dirY;
 					
 					if(posX == target.currentX && posY == target.currentY){
 						break;
@@ -178,12 +178,11 @@ public class Enemy : Unit
 	#region Movement
 	
 	/// <summary>
-	/// HUNT overrides the argument and always searches for the player. The local target shadows the
-	/// field, so the field is set through this.target.
+	/// HUNT overrides the argument and always searches for the player.
 	/// </summary>
 	protected override void FindNewPath (bool findPlayer, bool blockedSearch = true)
 	{
-		Vector3 target = Vector3.zero;
+		Vector3 targetPosition;
 		
 		if(state == UnitState.HUNT){
 			findPlayer = true;
@@ -191,15 +190,15 @@ public class Enemy : Unit
 		
 		if(!findPlayer){
 			playerSearch = false;
-			target = GameController.instance.board.GetRandomRoomCenter();
+			targetPosition = GameController.instance.board.GetRandomRoomCenter();
 		}
 		else{
 			playerSearch = true;
-			target = GameController.instance.player.actualPosition;
+			targetPosition = GameController.instance.player.actualPosition;
 			this.target = GameController.instance.player;
 		}
 		
-		PathFindingManager.RequestPath(actualPosition, target, blockedSearch, false, OnPathFound);
+		PathFindingManager.RequestPath(actualPosition, targetPosition, blockedSearch, false, OnPathFound);
 	}
 	
 	public override void OnPathFound (List<Node> newPath, bool success)
@@ -222,7 +221,7 @@ public class Enemy : Unit
 					}
 				}
 				else{
-					if(path.Count <= range){
+					if(path.Count <= maxPathLength){
 						FollowPath();
 					}
 					else{
@@ -304,7 +303,7 @@ public class Enemy : Unit
 	/// Reclaims the node, halves HP and moves the sprite and shadow up one sorting order. It also
 	/// turns the collider back on.
 	/// </summary>
-	private void ResurrentUndead()
+	private void ResurrectUndead()
 	{
 		GameController.instance.gridHelper.OccupyNodeAtWorldSpace(actualPosition, null, this, true, statController.CanBeAttacked);
 		
@@ -330,7 +329,7 @@ public class Enemy : Unit
 			}
 			else
 			{			
-				ResurrentUndead();
+				ResurrectUndead();
 				return true;
 			}
 		}
@@ -532,10 +531,10 @@ public class Enemy : Unit
 		{
 			GameObject missile = FastPoolManager.GetPool(Definitions.kFlyingDaggerPoolId, rangeAttackPrefab).FastInstantiate();
 			// Each axis gets -1, 0 or 1 from the sign of the offset to the target.
-			int _x = currentX > attackTarget.currentX ? -1 : currentX < attackTarget.currentX ? 1 : 0;
-			int _y = currentY > attackTarget.currentY ? -1 : currentY < attackTarget.currentY ? 1 : 0;
+			int dirX = currentX > attackTarget.currentX ? -1 : currentX < attackTarget.currentX ? 1 : 0;
+			int dirY = currentY > attackTarget.currentY ? -1 : currentY < attackTarget.currentY ? 1 : 0;
 			
-			missile.GetComponent<Weapon>().EnemyAttack(currentX, currentY, _x, _y, statController.Damage(attackTarget, crit), enemyBase.rangeEffectType, this);
+			missile.GetComponent<Weapon>().EnemyAttack(currentX, currentY, dirX, dirY, statController.Damage(attackTarget, crit), enemyBase.rangeEffectType, this);
 		}
 		else{
 			GameController.instance.effects.PlaySwordAttack(attackTarget.actualPosition);

@@ -454,11 +454,11 @@ public class HudController : MonoBehaviour
 			pool.FastDestroy(logTextContainer.transform.GetChild(0).gameObject);
 		}
 		
-		GameObject obj = pool.FastInstantiate();
+		GameObject logText = pool.FastInstantiate();
 		
-		obj.GetComponent<TextMeshProUGUI>().text = log;
-		obj.transform.SetParent(logTextContainer.transform, false);
-		obj.transform.SetAsLastSibling();
+		logText.GetComponent<TextMeshProUGUI>().text = log;
+		logText.transform.SetParent(logTextContainer.transform, false);
+		logText.transform.SetAsLastSibling();
 		StartCoroutine("ClearLog");
 	}
 
@@ -719,8 +719,7 @@ public class HudController : MonoBehaviour
 
 	private void SetFloorText()
 	{
-		string newText = GameController.instance.scoreController.Levels == 0?string.Empty: "f" + GameController.instance.scoreController.Levels;
-		floorText.text = newText;
+		floorText.text = GameController.instance.scoreController.Levels == 0?string.Empty: "f" + GameController.instance.scoreController.Levels;
 	}
 
 	public void ShowLoading(bool show=true){

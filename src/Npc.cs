@@ -139,12 +139,12 @@ public class Npc : Unit {
 		} else if(type == NpcType.MERCHANT && GameController.instance.inventory.NeedToPay == 0){
 			if (actualPosition != storeSpot) {
 				path.Clear ();
-				Node target = GameController.instance.gridHelper.NodeAtCoordinates ((int)storeSpot.x, (int)storeSpot.y);
-				if (target.occupied) {
+				Node storeSpotNode = GameController.instance.gridHelper.NodeAtCoordinates ((int)storeSpot.x, (int)storeSpot.y);
+				if (storeSpotNode.occupied) {
 					FinishTurn ();
 					return;
 				}
-				path.Add (target);
+				path.Add (storeSpotNode);
 				FollowPath ();
 			} else {
 				FinishTurn ();
@@ -160,7 +160,7 @@ public class Npc : Unit {
 
 	protected override void FindNewPath (bool findPlayer, bool blockedSearch = true)
 	{
-		Vector3 targetPos = Vector3.zero;
+		Vector3 targetPos;
 		if (target != null) {
 			targetPos = target.actualPosition;
 		} else {

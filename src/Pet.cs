@@ -45,11 +45,10 @@ public class Pet : Unit {
 		}
 		myUniqueId = uniqueId;
 		if(uniqueId > -1 && ES2.Exists(mySavePath)){
-			UnitStats tStats = ES2.Load<UnitStats>(mySavePath);
-			statController = tStats;
+			statController = ES2.Load<UnitStats>(mySavePath);
 		}
 		else{
-			statController.Init(0, petBase);
+			statController.Init(ClassList.Class.ENEMY, petBase);
 		}
 		gameObject.name = "Pet "+ petBase.name;
 		diedAlready = false;
@@ -111,8 +110,7 @@ public class Pet : Unit {
 
     protected override void FindNewPath (bool findPlayer, bool blockedSearch = true)
 	{
-		Vector3 targetPosition = Vector3.zero;
-		targetPosition = findPlayer ? player.actualPosition : target.actualPosition;
+		Vector3 targetPosition = findPlayer ? player.actualPosition : target.actualPosition;
 		PathFindingManager.RequestPath(actualPosition, targetPosition, blockedSearch, false, OnPathFound);
 	}
 

@@ -51,8 +51,7 @@ public class Player : Unit {
 	public override void Init (int x, int y)
 	{
 		if(ES2.Exists(mySavePath)){
-			UnitStats tStats = ES2.Load<UnitStats>(mySavePath);
-			statController = tStats;
+			statController = ES2.Load<UnitStats>(mySavePath);
 		}
 		else{
 			statController.Init(-1, null);
@@ -110,7 +109,7 @@ public class Player : Unit {
 		ShowShield();
 		GameController.instance.hud.SetLevel ("lv. "+ Definitions.ColorString(statController.Level.ToString(), "red"));
 		StartCoroutine("RevealStart");
-		UpdateVision (3);
+		UpdateVision (Definitions.kDefaultFOV);
 	}
 
 	IEnumerator RevealStart()
@@ -146,19 +145,19 @@ public class Player : Unit {
 		}
 	}
 
-	public void Attack(Node obj)
+	public void Attack(Node node)
 	{
-		if(obj.unitObject != null)
+		if(node.unitObject != null)
 		{
-			SetDirectionFromMove(transform.position,obj.unitObject.actualPosition, true);
+			SetDirectionFromMove(transform.position,node.unitObject.actualPosition, true);
 			GameController.instance.turnController.processing = true;
 			AnimateAttack(false);
 			StopCoroutine("AttackAnimation");
 			StartCoroutine("AttackAnimation");
 			GameController.instance.soundController.PlaySfx(SFX.hit);
 			
-			if(!obj.unitObject.TakeDamage(statController.Damage(obj.unitObject, false), this)){
-				target = obj.unitObject;
+			if(!node.unitObject.TakeDamage(statController.Damage(node.unitObject, false), this)){
+				target = node.unitObject;
 			}
 			else{
 				if(Random.value < 0.15f)
@@ -216,12 +215,12 @@ public class Player : Unit {
 	public void ThrowItem(int x, int y, bool thrown = true)
 	{
 		InventoryItem item = GameController.instance.inventory.GetSelectedItem;
-		GameObject tempObj = FastPoolManager.GetPool(Definitions.kItemPoolId).FastInstantiate();
-		Item temp = tempObj.GetComponent<Item>();
+		GameObject itemObject = FastPoolManager.GetPool(Definitions.kItemPoolId).FastInstantiate();
+		Item thrownItem = itemObject.GetComponent<Item>();
 		SetDirectionFromMove(actualPosition,new Vector3(currentX + x, currentY + y, 0), true);
-		temp.Init (actualPosition, currentX, currentY, item.categoryId, item.itemId, true, false, false);
-		temp.ActualItem = item;
-		temp.ThrowItemTo (x, y, thrown);
+		thrownItem.Init (actualPosition, currentX, currentY, item.categoryId, item.itemId, true, false, false);
+		thrownItem.ActualItem = item;
+		thrownItem.ThrowItemTo (x, y, thrown);
 		GameController.instance.inventory.DiscardItem(true);
 	}
 
@@ -231,8 +230,8 @@ public class Player : Unit {
 			if(item.SwipeAttack())
 			{
 				SetDirectionFromMove(actualPosition,new Vector3(currentX + x, currentY + y, 0), true);
-				GameObject tempObj = FastPoolManager.GetPool(Definitions.kFlyingDaggerPoolId,this.rangeAttackPrefab, true).FastInstantiate();
-				tempObj.GetComponent<Weapon>().UseWeapon(currentX, currentY, x, y, item, false, this);
+				GameObject missile = FastPoolManager.GetPool(Definitions.kFlyingDaggerPoolId,this.rangeAttackPrefab, true).FastInstantiate();
+				missile.GetComponent<Weapon>().UseWeapon(currentX, currentY, x, y, item, false, this);
 				GameController.instance.inventory.DiscardItem(false);
 				AnimateAttack (true);
 			}	
@@ -240,10 +239,10 @@ public class Player : Unit {
 	
 	void Loot()
 	{
-		TileObject temp = GameController.instance.gridHelper.ItemAtCoordinates(currentX,currentY);
-		if(temp != null && temp.GetComponent<Item>() != null)
+		TileObject tileObject = GameController.instance.gridHelper.ItemAtCoordinates(currentX,currentY);
+		if(tileObject != null && tileObject.GetComponent<Item>() != null)
 		{
-			if(!temp.GetComponent<Item>().LootItem(true)){
+			if(!tileObject.GetComponent<Item>().LootItem(true)){
 				GameController.instance.hud.ShowPickUpInfo(true);
 			}
 		}
@@ -299,12 +298,12 @@ public class Player : Unit {
 		GameObject damageText = FastPoolManager.GetPool(Definitions.kDamageTextPoolId).FastInstantiate();
 		if(magic || Random.Range(0, attacker.Stats.AttackSkill) >= Random.Range(0,statController.DefenseSkill))
 		{
-			int tDamage = statController.CalculateDamage(damage, magic);
+			int adjustedDamage = statController.CalculateDamage(damage, magic);
 
-			damageText.GetComponent<TextMeshFloatGone>().SetText(tDamage.ToString(), actualPosition + Vector3.up);
+			damageText.GetComponent<TextMeshFloatGone>().SetText(adjustedDamage.ToString(), actualPosition + Vector3.up);
 
-			statController.AddHP(-tDamage);
-			GameController.instance.hud.AddToLog(attacker.CName +" did "+Definitions.DamageColor(tDamage.ToString())+" damage to " + CName + ".\n");
+			statController.AddHP(-adjustedDamage);
+			GameController.instance.hud.AddToLog(attacker.CName +" did "+Definitions.DamageColor(adjustedDamage.ToString())+" damage to " + CName + ".\n");
 			GameController.instance.hud.HpBar.SetValueCurrent(statController.HP);
 			ProCamera2DShake.Instance.Shake();
 
@@ -391,13 +390,13 @@ public class Player : Unit {
 		GameController.instance.soundController.PlaySfx(SFX.move);
 		
 		GameController.instance.turnController.processing = true;
-		Node tempLast = GameController.instance.gridHelper.NodeAtCoordinates((int)myLastPosition.x,(int)myLastPosition.y);				
-		tempLast.occupied = false;
-		tempLast.player = false;
+		Node lastNode = GameController.instance.gridHelper.NodeAtCoordinates((int)myLastPosition.x,(int)myLastPosition.y);				
+		lastNode.occupied = false;
+		lastNode.player = false;
 		
-		Node temp = GameController.instance.gridHelper.NodeAtCoordinates(currentX,currentY);
-		temp.occupied = true;
-		temp.player = true;
+		Node newNode = GameController.instance.gridHelper.NodeAtCoordinates(currentX,currentY);
+		newNode.occupied = true;
+		newNode.player = true;
 		
 		actualPosition = new Vector3(currentX, currentY, 0);
 		SetCoordinates();
@@ -544,7 +543,7 @@ public class Player : Unit {
 	{
 		if(!is3d)
 			return;
-		bool active = GameController.instance.inventory.Weapon == null ? false : true;
+		bool active = GameController.instance.inventory.Weapon != null;
 		rHand.transform.GetChild(0).gameObject.SetActive(active);
 	}
 
@@ -552,7 +551,7 @@ public class Player : Unit {
 	{
 		if(!is3d)
 			return;
-		bool active = GameController.instance.inventory.Armor == null ? false : true;
+		bool active = GameController.instance.inventory.Armor != null;
 		lHand.transform.GetChild(0).gameObject.SetActive(active);
 	}
 }
