@@ -67,7 +67,7 @@ public class AdController : MonoBehaviour {
         {
             string[] data = hs_get.text.Split(','); 
             InitAdmob(data[0] == "1", data[1]=="1");
-            hasEndAd = data[2] == "1" ? true : false;
+            hasEndAd = data[2] == "1";
             deathAdMod = int.Parse(data[3]);
         }
 

@@ -21,7 +21,7 @@ public class EggHatcher : TileObject {
     string tag = string.Empty;
     string mySavePath = string.Empty;
 
-    float lastCheck;
+    float timeSinceCheck;
     /// <summary>
     /// Slot layout: [0] pet id (-2 = none), [1] unique id, [2] hatch-at timestamp (-1 = not
     /// hatching), [3] egg item id. It is saved and loaded as one array, so this order is the stored
@@ -192,34 +192,35 @@ public class EggHatcher : TileObject {
     }
 
     void Update(){
-        // Checks about once per second rather than every frame, using lastCheck as an accumulator.
+        // Checks about once per second rather than every frame, using timeSinceCheck as an
+        // accumulator.
         if(hatchData[2] > 0){
-            lastCheck += Time.deltaTime;
-            if(lastCheck >= 1f){
-                int t = (int)Helpers.GetTimeStamp();
-                int r = hatchData[2] - t;
-                if(r > 3600){
-                    // Integer division already truncates. For example, r = 5400 gives 1 h and 90 -
-                    // 60 = 30 min.
-                    float minDiv = Mathf.Floor(r/ 3600);
-                    float secDiv = Mathf.Floor(r / 60) - (minDiv * 60);
-                    timer.text = minDiv + "h \n" + secDiv + "min";
+            timeSinceCheck += Time.deltaTime;
+            if(timeSinceCheck >= 1f){
+                int now = (int)Helpers.GetTimeStamp();
+                int secondsLeft = hatchData[2] - now;
+                if(secondsLeft > 3600){
+                    // Integer division already truncates. For example, secondsLeft = 5400 gives
+                    // 1 h and 90 - 60 = 30 min.
+                    float hours = Mathf.Floor(secondsLeft/ 3600);
+                    float minutes = Mathf.Floor(secondsLeft / 60) - (hours * 60);
+                    timer.text = hours + "h \n" + minutes + "min";
                 }else{
-                    float minDiv = Mathf.Floor(r / 60);
-                    int secDiv = r % 60;
-                    if(secDiv > 59) secDiv = 59; 
-                    // Once hatch time has passed, r is negative and C# % keeps the sign: r = -5
-                    // gives -5. Slot 2 is then cleared and the pet appears; the new state is
-                    // written by the next Save.
-                    if(secDiv < 0) {
-                        minDiv = 0; 
-                        secDiv = 0;
+                    float minutes = Mathf.Floor(secondsLeft / 60);
+                    int seconds = secondsLeft % 60;
+                    if(seconds > 59) seconds = 59; 
+                    // Once hatch time has passed, secondsLeft is negative and C# % keeps the sign:
+                    // secondsLeft = -5 gives -5. Slot 2 is then cleared and the pet appears; the
+                    // new state is written by the next Save.
+                    if(seconds < 0) {
+                        minutes = 0; 
+                        seconds = 0;
                         hatchData[2] = -1;
                         LoadPet();
                     }
-                    timer.text = ((minDiv > 0) ? minDiv + "min \n" : string.Empty) + secDiv + "sec";
+                    timer.text = ((minutes > 0) ? minutes + "min \n" : string.Empty) + seconds + "sec";
                 }
-                lastCheck = 0;
+                timeSinceCheck = 0;
             }
         }
     }
@@ -253,10 +254,10 @@ public class EggHatcher : TileObject {
         Done();
         // Items[0] serves as the template for the pet item; the pet's identity travels in uniqueId
         // and value.
-        var i = new InventoryItem(GameController.instance.eggList.items[0]);
-        i.uniqueId = UniqueId;
-        i.value = PetId;
-        GameController.instance.inventory.AddItem(i);
+        var petItem = new InventoryItem(GameController.instance.eggList.items[0]);
+        petItem.uniqueId = UniqueId;
+        petItem.value = PetId;
+        GameController.instance.inventory.AddItem(petItem);
     }
 
     void No(){

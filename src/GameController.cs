@@ -143,7 +143,7 @@ public class GameController : MonoBehaviour {
             adcontroller = GetComponent<AdController>();
             quest = GetComponent<QuestController>();
 
-            if (!(bool)GUIAnimSystem.Instance) {
+            if (!GUIAnimSystem.Instance) {
                 Instantiate(guiAnim);
             }
 
@@ -347,9 +347,6 @@ public class GameController : MonoBehaviour {
         {
             Application.OpenURL("market://details?id=com.talvoria.roguelike");
         }
-        else { 
-
-        }
     }
 
     public void MoreGames()
@@ -358,10 +355,6 @@ public class GameController : MonoBehaviour {
         if (Application.platform == RuntimePlatform.Android)
         {
             Application.OpenURL("market://search?q=pub:Talvoria");
-        }
-        else
-        {
-
         }
     }
 

@@ -37,9 +37,9 @@ public class InputManager : MonoBehaviour {
 
     if (!GameController.instance.turnController.processing) {
       if(acceptingInput || usingRangeItem) {
-        Phone2();
+        HandleSwipe();
       } else if (throwingItem) {
-        Phone2();
+        HandleSwipe();
       }
     }
   }
@@ -58,7 +58,7 @@ public class InputManager : MonoBehaviour {
     DownLeft
   }
 
-  void Phone2() {
+  void HandleSwipe() {
     if (Input.touchCount > 0) {
       Touch touch = Input.touches[0];
 
@@ -173,15 +173,15 @@ public class InputManager : MonoBehaviour {
     }
   }
 
-  void HandleNodeAction(Node obj, int x, int y) {
+  void HandleNodeAction(Node node, int x, int y) {
     // Attack
-    if (obj.unitObject != null && obj.unitObject.GetComponent<Enemy>() != null) {
-      player.Attack(obj);
-    } else if (obj.unitObject != null && obj.unitObject.GetComponent<Npc>() != null) { // Talk
-      obj.unitObject.GetComponent<Npc>().Talk();
-    } else if (obj.tileObject != null && obj.tileObject.GetComponent<EggHatcher>()) {
-      obj.tileObject.GetComponent<EggHatcher>().Talk();
-    } else if (obj.unitObject != null && obj.unitObject.GetComponent<Pet>() != null) {
+    if (node.unitObject != null && node.unitObject.GetComponent<Enemy>() != null) {
+      player.Attack(node);
+    } else if (node.unitObject != null && node.unitObject.GetComponent<Npc>() != null) { // Talk
+      node.unitObject.GetComponent<Npc>().Talk();
+    } else if (node.tileObject != null && node.tileObject.GetComponent<EggHatcher>()) {
+      node.tileObject.GetComponent<EggHatcher>().Talk();
+    } else if (node.unitObject != null && node.unitObject.GetComponent<Pet>() != null) {
       player.SwitchSpot(x, y);
     }
   }
@@ -195,9 +195,9 @@ public class InputManager : MonoBehaviour {
     } else if (GameController.instance.gridHelper.PlayerCanMoveTo(player.currentX + x, player.currentY + y)) {
       player.MovePlayer(x, y);
     } else {
-      Node obj = GameController.instance.gridHelper.NodeAtCoordinates(player.currentX + x, player.currentY + y);
+      Node node = GameController.instance.gridHelper.NodeAtCoordinates(player.currentX + x, player.currentY + y);
 
-      HandleNodeAction(obj, x, y);
+      HandleNodeAction(node, x, y);
     }
   }
 
@@ -210,9 +210,9 @@ public class InputManager : MonoBehaviour {
     } else if (GameController.instance.gridHelper.PlayerCanMoveTo(player.currentX - 1, player.currentY)) {
       player.MovePlayer(-1, 0);
     } else {
-      Node obj = GameController.instance.gridHelper.NodeAtCoordinates(player.currentX - 1, player.currentY);
+      Node node = GameController.instance.gridHelper.NodeAtCoordinates(player.currentX - 1, player.currentY);
 
-      HandleNodeAction(obj, -1, 0);
+      HandleNodeAction(node, -1, 0);
     }
   }
 
@@ -225,9 +225,9 @@ public class InputManager : MonoBehaviour {
     } else if (GameController.instance.gridHelper.PlayerCanMoveTo(player.currentX + 1, player.currentY)) {
       player.MovePlayer(1, 0);
     } else {
-      Node obj = GameController.instance.gridHelper.NodeAtCoordinates(player.currentX + 1, player.currentY);
+      Node node = GameController.instance.gridHelper.NodeAtCoordinates(player.currentX + 1, player.currentY);
 
-      HandleNodeAction(obj, 1, 0);
+      HandleNodeAction(node, 1, 0);
     }
   }
 
@@ -240,9 +240,9 @@ public class InputManager : MonoBehaviour {
     } else if (GameController.instance.gridHelper.PlayerCanMoveTo(player.currentX, player.currentY + 1)) {
       player.MovePlayer(0, 1);
     } else {
-      Node obj = GameController.instance.gridHelper.NodeAtCoordinates(player.currentX, player.currentY + 1);
+      Node node = GameController.instance.gridHelper.NodeAtCoordinates(player.currentX, player.currentY + 1);
 
-      HandleNodeAction(obj, 0, 1);
+      HandleNodeAction(node, 0, 1);
     }
   }
 
@@ -255,9 +255,9 @@ public class InputManager : MonoBehaviour {
     } else if (GameController.instance.gridHelper.PlayerCanMoveTo(player.currentX, player.currentY - 1)) {
       player.MovePlayer(0, -1);
     } else {
-      Node obj = GameController.instance.gridHelper.NodeAtCoordinates(player.currentX, player.currentY - 1);
+      Node node = GameController.instance.gridHelper.NodeAtCoordinates(player.currentX, player.currentY - 1);
 
-      HandleNodeAction(obj, 0, -1);
+      HandleNodeAction(node, 0, -1);
     }
   }
 

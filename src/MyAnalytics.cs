@@ -52,10 +52,10 @@ public class MyAnalytics : MonoBehaviour {
     Analytics.CustomEvent(eventName, metrics);
   }
 
-  public static void LogFBPID(string other) {
+  public static void LogFBPID(string postId) {
     String eventName = "FBPostID";
     Dictionary<string, object> metrics = new Dictionary<string, object> {
-                { "PostID", other }
+                { "PostID", postId }
             };
     Analytics.CustomEvent(eventName, metrics);
   }

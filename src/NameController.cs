@@ -15,10 +15,10 @@ public class NameController : MonoBehaviour {
     }
 
     public void Done() {
-        string name = input.text == string.Empty ? placeholdertext.text : input.text;
-        ES2.Save(name, "heroname");
-        placeholdertext.text = name;
-        GameController.instance.player.name = name;
+        string heroName = input.text == string.Empty ? placeholdertext.text : input.text;
+        ES2.Save(heroName, "heroname");
+        placeholdertext.text = heroName;
+        GameController.instance.player.name = heroName;
         GameController.instance.hud.ShowNameChange(false);
         input.text = string.Empty;
     }

@@ -13,7 +13,7 @@ public class QuestController : Savable
 
     private bool canRecover = false;
 
-    private List<int> Quests = new List<int>();
+    private List<int> completedQuests = new List<int>();
     public string currentMission = string.Empty;
     public string currentMissionId = string.Empty;
     public int currentMissionFloor = -1;
@@ -30,7 +30,7 @@ public class QuestController : Savable
     public override void Save()
     {
         base.Save();
-        ES2.Save<int>(Quests, mySavePath);
+        ES2.Save<int>(completedQuests, mySavePath);
     }
 
     protected override void Load()
@@ -38,18 +38,18 @@ public class QuestController : Savable
         base.Load();
         if (ES2.Exists(mySavePath))
         {
-            Quests = ES2.LoadList<int>(mySavePath);
+            completedQuests = ES2.LoadList<int>(mySavePath);
         }
     }
 
     public bool IsQuestComplete(int qid)
     {
-        return Quests.Contains(qid);
+        return completedQuests.Contains(qid);
     }
 
     public void CompleteQuest(int qid)
     {
-        Quests.Add(qid);
+        completedQuests.Add(qid);
         Save();
     }
     
@@ -195,7 +195,6 @@ public class QuestController : Savable
         else
         {
             string[] rows = hs_get.text.Split(new char[] { '\n' });       
-            int numRow = (rows.Length);
 
             QuestItem[] items = GameController.instance.hud.QuestContainer.GetComponentsInChildren<QuestItem>();
             foreach(QuestItem item in items)

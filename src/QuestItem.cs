@@ -20,9 +20,9 @@ public class QuestItem : MonoBehaviour {
 		buttonText = button.GetComponentInChildren<TextMeshProUGUI>();
 	}
 
-	public void SetQuest(string qid, string mission, string name, string level, string flr, bool mine)
+	public void SetQuest(string qid, string mission, string heroName, string level, string flr, bool mine)
 	{
-		field.text = Definitions.HeroColor(name) + "\n<size=12>lv. "+level+", flr "+flr+"</size>";
+		field.text = Definitions.HeroColor(heroName) + "\n<size=12>lv. "+level+", flr "+flr+"</size>";
 		this.level = int.Parse(level);
 		this.mission = mission;
 		this.qid = qid;

@@ -10,7 +10,7 @@ public class SoundController : MonoBehaviour
 
     private void Start()
     {
-        bool on = PlayerPrefs.GetInt("sound", 1) == 1 ? true : false;
+        bool on = PlayerPrefs.GetInt("sound", 1) == 1;
         
         MusicToggle(on);
         SoundToggle(on);
@@ -22,7 +22,7 @@ public class SoundController : MonoBehaviour
 
     public void ToggleSound()
     {
-        bool on = PlayerPrefs.GetInt("sound", 1) == 1 ? true : false; ;
+        bool on = PlayerPrefs.GetInt("sound", 1) == 1;
         on = !on;
 
         MyAnalytics.LogClick("Turning sound " + (on == false ? "OFF" : "ON"));

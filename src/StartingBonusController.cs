@@ -44,7 +44,6 @@ public class StartingBonusController : MonoBehaviour
 
     IEnumerator RollIt()
     {
-        int count = 0;
         List<InventoryItem> items = InventoryItem.GetList((ItemCategory)UnityEngine.Random.Range(1, 6));
         item = new InventoryItem(GameController.instance.board.RollItem());
         item.RollItem(true);

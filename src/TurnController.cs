@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 public class TurnController : MonoBehaviour {
     List<Unit> enemies = new List<Unit>();
-    int currentEnemyProcess;
+    int currentEnemyIndex;
     public bool processing;
     int turns;
 
@@ -21,7 +21,7 @@ public class TurnController : MonoBehaviour {
     }
 
     public void ProcessTurn(){
-        currentEnemyProcess = -1;
+        currentEnemyIndex = -1;
         NextEnemy();
     }
 
@@ -30,9 +30,9 @@ public class TurnController : MonoBehaviour {
     /// the last one, or at once if the list is empty, PostProcess runs kTurnLag seconds later.
     /// </summary>
     void NextEnemy(){
-        currentEnemyProcess++;
-        if(currentEnemyProcess < enemies.Count){
-            enemies[currentEnemyProcess].ProcessTurn(NextEnemy);
+        currentEnemyIndex++;
+        if(currentEnemyIndex < enemies.Count){
+            enemies[currentEnemyIndex].ProcessTurn(NextEnemy);
         }else{
             // Stopping first ensures only one pending wait, so PostProcess runs once per round.
             StopCoroutine("WaitForAnimation");
@@ -74,7 +74,7 @@ public class TurnController : MonoBehaviour {
 
     public void Skip(){
         GameController.instance.player.FinishTurn();
-        GameController.instance.player.UpdateVision(3);
+        GameController.instance.player.UpdateVision(Definitions.kDefaultFOV);
         EndTurn();
         StartCoroutine("Skipping");
     }
