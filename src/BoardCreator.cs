@@ -743,7 +743,7 @@ public class BoardCreator : Savable {
         AddNPC(23, 15, 15);
     }
 
-    public Vector3 GetRandomRoomCenter() {
+    public Vector3 GetRandomRoomPoint() {
         Point point = rooms[UnityEngine.Random.Range(0, rooms.Count)].GetRandomPoint();
         return new Vector3(point.x, point.y, 0f);
     }

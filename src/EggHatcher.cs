@@ -179,9 +179,9 @@ public class EggHatcher : TileObject {
             return;
         }
         if(PetId > -2){
-            GameController.instance.hud.SetConverstationActions(Yes, No, "Take", "No");
+            GameController.instance.hud.SetConversationActions(Yes, No, "Take", "No");
         }else{
-            GameController.instance.hud.SetConverstationActions(HatchEgg, No, "Hatch Egg", "No");
+            GameController.instance.hud.SetConversationActions(HatchEgg, No, "Hatch Egg", "No");
         }
     }
 
@@ -239,7 +239,7 @@ public class EggHatcher : TileObject {
             hatchData[3] = item.itemId;
             text.DOText("I must wait now..", 1f);
             LoadEgg(item.itemIcon);
-            GameController.instance.hud.ShowConverstationActions(false);
+            GameController.instance.hud.ShowConversationActions(false);
             GameController.instance.inventory.DiscardItem(true);
             // Saved immediately so a started hatch survives a reload.
             Save();

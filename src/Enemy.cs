@@ -190,7 +190,7 @@ public class Enemy : Unit
 		
 		if(!findPlayer){
 			playerSearch = false;
-			targetPosition = GameController.instance.board.GetRandomRoomCenter();
+			targetPosition = GameController.instance.board.GetRandomRoomPoint();
 		}
 		else{
 			playerSearch = true;

@@ -223,7 +223,7 @@ public class GameController : MonoBehaviour {
         currentState = GameState.itemInUse;
     }
 
-    public void ThowingItem()
+    public void ThrowingItem()
     {
         currentState = GameState.throwingItem;
     }

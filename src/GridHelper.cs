@@ -87,7 +87,7 @@ public class GridHelper : MonoBehaviour
 	/// Returns the first walkable neighbour with no unit and no player, in GetNeighbours order, or
 	/// null.
 	/// </summary>
-	public Node FindUnoccuipedNodeAround(int x, int y)
+	public Node FindUnoccupiedNodeAround(int x, int y)
 	{
 		List<Node> neighbours = grid.GetNeighbours(grid.Tiles[x,y]);
 		Node n = null;

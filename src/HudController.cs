@@ -410,7 +410,7 @@ public class HudController : MonoBehaviour
 		get { return conversation; }
 	}
 
-	public void ShowConverstationActions(bool show)
+	public void ShowConversationActions(bool show)
 	{
 		if (show)
 		{
@@ -425,7 +425,7 @@ public class HudController : MonoBehaviour
 		}
 	}
 
-	public void  SetConverstationActions(Action yesCallback, Action noCallback, string yesText="", string noText="")
+	public void  SetConversationActions(Action yesCallback, Action noCallback, string yesText="", string noText="")
 	{
 		
 		noButtonText.text = noText;
@@ -617,7 +617,7 @@ public class HudController : MonoBehaviour
 		{
 			blockSwipe.SetActive(false);
 			GUIAnimSystem.Instance.MoveOut(conversation.transform, true);
-			ShowConverstationActions(false);
+			ShowConversationActions(false);
 		}
 	}
 

@@ -263,7 +263,7 @@ public class ItemInfoBoxController : MonoBehaviour {
         if (item.Droppable()) {
             GameController.instance.hud.ShowItemInfoBox(false);
             GameController.instance.hud.ShowInventory(false);
-            GameController.instance.ThowingItem();
+            GameController.instance.ThrowingItem();
             GameController.instance.inventory.SelectedItem(inventorySlot);
             string targetingText = "Swipe direction to throw item.";
             GameController.instance.hud.ShowTargeting(true);

@@ -164,7 +164,7 @@ public class Npc : Unit {
 		if (target != null) {
 			targetPos = target.actualPosition;
 		} else {
-			targetPos = GameController.instance.board.GetRandomRoomCenter ();
+			targetPos = GameController.instance.board.GetRandomRoomPoint ();
 		}
 		PathFindingManager.RequestPath (actualPosition, targetPos, blockedSearch, false, OnPathFound);
 	}
@@ -301,12 +301,12 @@ public class Npc : Unit {
 					text.DOText ("I'll buy the items you left here for.. " + buy*-1 + " coins. Is that okay?", 1f);
 				}
 
-				GameController.instance.hud.SetConverstationActions (Yes, No,npcBase.callbackYes, npcBase.callbackNo);
+				GameController.instance.hud.SetConversationActions (Yes, No,npcBase.callbackYes, npcBase.callbackNo);
 				return true;
 			}
 		} else if(type == NpcType.ITEMREWARD && npcBase.callbackText != string.Empty){
 			text.DOText (npcBase.callbackText, 1f);
-			GameController.instance.hud.SetConverstationActions (Yes, No, npcBase.callbackYes, npcBase.callbackNo);
+			GameController.instance.hud.SetConversationActions (Yes, No, npcBase.callbackYes, npcBase.callbackNo);
 			return true;
 		} else if (type == NpcType.BLACKSMITH) {
 			if (free) {
@@ -314,11 +314,11 @@ public class Npc : Unit {
 			} else {
 				text.DOText (npcBase.callbackText, 1f);
 			}
-			GameController.instance.hud.SetConverstationActions (Yes, No, npcBase.callbackYes, npcBase.callbackNo);
+			GameController.instance.hud.SetConversationActions (Yes, No, npcBase.callbackYes, npcBase.callbackNo);
 			return true;
 		} else if (type == NpcType.TELEPORT) {
 			text.DOText (npcBase.callbackText, 1f);
-			GameController.instance.hud.SetConverstationActions (Yes, No, npcBase.callbackYes, npcBase.callbackNo);
+			GameController.instance.hud.SetConversationActions (Yes, No, npcBase.callbackYes, npcBase.callbackNo);
 			return true;
 		} else if (type == NpcType.REMOVECURSE) {
 			if (free) {
@@ -326,23 +326,23 @@ public class Npc : Unit {
 			} else {
 				text.DOText (npcBase.callbackText, 1f);
 			}
-			GameController.instance.hud.SetConverstationActions (Yes, No, npcBase.callbackYes, npcBase.callbackNo);
+			GameController.instance.hud.SetConversationActions (Yes, No, npcBase.callbackYes, npcBase.callbackNo);
 			return true;
 		} else if (type == NpcType.GAMBLE) {
 			text.DOText (npcBase.callbackText, 1f);
-			GameController.instance.hud.SetConverstationActions (Yes, No, npcBase.callbackYes, npcBase.callbackNo);
+			GameController.instance.hud.SetConversationActions (Yes, No, npcBase.callbackYes, npcBase.callbackNo);
 			return true;
 		} else if (type == NpcType.RESCUE) {
 			text.DOText (npcBase.callbackText, 1f);
-			GameController.instance.hud.SetConverstationActions (Yes, No, npcBase.callbackYes, npcBase.callbackNo);
+			GameController.instance.hud.SetConversationActions (Yes, No, npcBase.callbackYes, npcBase.callbackNo);
 			return true;
 		} else if (type == NpcType.NAME) {
 			text.DOText (npcBase.callbackText, 1f);
-			GameController.instance.hud.SetConverstationActions (Yes, No, npcBase.callbackYes, npcBase.callbackNo);
+			GameController.instance.hud.SetConversationActions (Yes, No, npcBase.callbackYes, npcBase.callbackNo);
 			return true;
 		} else if (type == NpcType.RATE) {
 			text.DOText (npcBase.callbackText, 1f);
-			GameController.instance.hud.SetConverstationActions (Yes, No, npcBase.callbackYes, npcBase.callbackNo);
+			GameController.instance.hud.SetConversationActions (Yes, No, npcBase.callbackYes, npcBase.callbackNo);
 			return true;
 		}
 		return false;
@@ -435,7 +435,7 @@ public class Npc : Unit {
 		text.text = string.Empty;
 		if (GameController.instance.inventory.GetSelectedItem.IsWeapon ()) {
 			if (GameController.instance.inventory.UpgradeSelectedItem ()) {
-				GameController.instance.hud.ShowConverstationActions (false);
+				GameController.instance.hud.ShowConversationActions (false);
 				GameController.instance.hud.ShowInventory (false);
 				text.DOText ("Shiny and Sharp..!", 1f);
 				npcActionPerformed = true;
@@ -455,7 +455,7 @@ public class Npc : Unit {
 		text.text = string.Empty;
 		if (GameController.instance.inventory.GetSelectedItem.cursed) {
 			if (GameController.instance.inventory.CurseItem (false, true)) {
-				GameController.instance.hud.ShowConverstationActions (false);
+				GameController.instance.hud.ShowConversationActions (false);
 				GameController.instance.hud.ShowInventory (false);
 				text.DOText ("BA BAM..!", 1f);
 				npcActionPerformed = true;

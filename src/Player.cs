@@ -95,7 +95,7 @@ public class Player : Unit {
 		GameController.instance.hud.ShowHunger(false, true);
 		if(petObject && !petObject.GetComponent<Pet>().Dead)
 		{
-			Node tempNode = GameController.instance.gridHelper.FindUnoccuipedNodeAround(currentX,currentY);
+			Node tempNode = GameController.instance.gridHelper.FindUnoccupiedNodeAround(currentX,currentY);
 			if(tempNode != null)
 			{
 				petObject.GetComponent<Pet>().TeleportToPlayer(tempNode.gridX,tempNode.gridY);
@@ -255,7 +255,7 @@ public class Player : Unit {
 	public void SummonPet(int petId, int uniqueId)
 	{
 		UnsummonPet();
-		Node tempNode = GameController.instance.gridHelper.FindUnoccuipedNodeAround(currentX,currentY);
+		Node tempNode = GameController.instance.gridHelper.FindUnoccupiedNodeAround(currentX,currentY);
 		if(tempNode != null)
 		{
 			petObject = FastPoolManager.GetPool(Definitions.kPetPoolId).FastInstantiate();
