@@ -5,7 +5,7 @@ using rds;
 using UnityEngine;
 using Xunit;
 
-// Rules of the project's own classes added to make it build, that jobs rest on.
+// Rules of the project's own classes that jobs rest on: floor generation, drop tables, the path heap, the tweener.
 public class BuildRulesTests
 {
     // RandomPiece.Build through BoardCreator's own reset: from one room's centre every other room's

@@ -56,7 +56,7 @@ public class SaveTests
 
     static EggHatcher Hatcher => (EggHatcher)Game.NodeAt(10, 22).tileObject;
 
-    // A run with everything the issue names: bag, worn gear, purse, storage, gems spent, a quest, a name,
+    // A run with everything a save keeps: bag, worn gear, purse, storage, gems spent, a quest, a name,
     // a pet in the bag and an egg hatching in the town hatchery (through the hatcher's own Hatch).
     static string SetUpRun(int seed)
     {
